@@ -1,0 +1,6 @@
+/// <summary>
+/// A piece of hardware registered on a driver board that an animatable drives.
+/// </summary>
+public interface IHardwareEffector
+{
+}

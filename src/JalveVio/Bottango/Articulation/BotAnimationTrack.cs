@@ -1,0 +1,7 @@
+// SHELL: written by the animation model issue (5).
+namespace JalveVio.Bottango.Articulation
+{
+    public abstract class BotAnimationTrack
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// SHELL: written by the parts issue (4).
+namespace JalveVio.Bottango.Articulation
+{
+    public class Part
+    {
+    }
+}

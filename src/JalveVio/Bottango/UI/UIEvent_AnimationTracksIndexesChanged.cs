@@ -1,0 +1,8 @@
+namespace JalveVio.Bottango.UI
+{
+    using Core.Events;
+
+    public class UIEvent_AnimationTracksIndexesChanged : BaseEvent
+    {
+    }
+}
