@@ -1,7 +1,6 @@
-// Stand-in for Unity's Behaviour (UnityEngine): a plain replacement so the project's scripts run outside the engine; not the engine.
+// Stand-in for Unity's Behaviour (UnityEngine); not the engine.
 namespace UnityEngine
 {
-    /// <summary>A component that can be enabled and disabled.</summary>
     public class Behaviour : Component
     {
         private bool isEnabled = true;

@@ -1,16 +1,12 @@
-// Stand-in for Unity's Component (UnityEngine): a plain replacement so the project's scripts run outside the engine; not the engine.
+// Stand-in for Unity's Component (UnityEngine); not the engine.
 namespace UnityEngine
 {
-    /// <summary>Something attached to a GameObject.</summary>
     public class Component : Object
     {
         internal GameObject owner;
 
-        /// <summary>Awake has been sent.</summary>
-        internal bool awoken;
-
-        /// <summary>OnEnable has been sent and OnDisable not since.</summary>
-        internal bool live;
+        // awoken: Awake was sent; live: OnEnable was sent and OnDisable not since.
+        internal bool awoken, live;
 
         public GameObject gameObject => owner;
 
@@ -28,12 +24,9 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponent<T>()
-        {
-            return owner.GetComponent<T>();
-        }
+        public T GetComponent<T>() => owner.GetComponent<T>();
 
-        /// <summary>Whether the component itself is enabled (only a Behaviour can be switched off).</summary>
+        // Only a Behaviour can be switched off.
         internal virtual bool enabledSelf => true;
     }
 }

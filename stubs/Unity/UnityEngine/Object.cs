@@ -1,4 +1,4 @@
-// Stand-in for Unity's Object (UnityEngine): a plain replacement so the project's scripts run outside the engine; not the engine.
+// Stand-in for Unity's Object (UnityEngine); not the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,18 +8,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// Base of everything the engine owns. As in Unity, a destroyed object compares equal to null.
-    /// </summary>
+    /// <summary>Base of everything the engine owns. As in Unity, a destroyed object compares equal to null.</summary>
     public class Object
     {
         private string objectName = "";
 
-        /// <summary>Set once the object is destroyed; from then on it equals null.</summary>
-        internal bool destroyed;
-
-        /// <summary>Set while the object is being destroyed, so that no further message reaches it.</summary>
-        internal bool dying;
+        /// <summary>Set once destroyed (from then on it equals null); dying while OnDisable/OnDestroy are sent.</summary>
+        internal bool destroyed, dying;
 
         public virtual string name
         {
@@ -30,32 +25,26 @@ namespace UnityEngine
         /// <summary>Destroys at once: a GameObject with its children and components, or one component.</summary>
         public static void Destroy(Object obj)
         {
-            if (IsNull(obj))
-            {
-                return;
-            }
             if (obj is GameObject gameObject)
             {
                 gameObject.DestroyTree();
             }
-            else if (obj is Component component)
+            else if (obj is Component component && !IsNull(component))
             {
                 component.gameObject.DestroyComponent(component);
             }
-            else
+            else if (!(obj is null))
             {
                 obj.destroyed = true;
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
+        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
         /// <summary>
-        /// Clones a GameObject (or the GameObject of a component, returning the clone's matching component) with its
-        /// children and components. References into the source hierarchy are pointed at the clone's counterparts.
+        /// Clones a GameObject (for a component: its GameObject, returning the clone's matching component) with its
+        /// children and components, under parent. Fields pointing into the source hierarchy are pointed at the clone;
+        /// lists and arrays are copied. Then Awake/OnEnable are sent to the clone if it is active.
         /// </summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
@@ -68,13 +57,12 @@ namespace UnityEngine
             if (source is null)
             {
                 Object copy = original.ShallowCopy();
-                copy.destroyed = false;
                 RemapFields(copy, map);
                 copy.name = original.name + "(Clone)";
                 return (T)copy;
             }
             GameObject clone = new GameObject(source, map);
-            foreach (Object copy in map.Values)
+            foreach (Object copy in new List<Object>(map.Values))
             {
                 if (copy is Component)
                 {
@@ -87,10 +75,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        internal Object ShallowCopy()
-        {
-            return (Object)MemberwiseClone();
-        }
+        internal Object ShallowCopy() => (Object)MemberwiseClone();
 
         private static void RemapFields(Object copy, Dictionary<Object, Object> map)
         {
@@ -109,76 +94,57 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// An engine object of the source hierarchy becomes its clone; lists and arrays are copied (elements remapped);
-        /// events start without runtime listeners, as Unity's do. Anything else is kept.
-        /// </summary>
+        /// <summary>An object of the source hierarchy becomes its clone; lists and arrays are copied with remapped
+        /// elements; a UnityEvent is new and empty (Unity does not copy runtime listeners). Anything else is kept.</summary>
         private static object Remap(object value, Dictionary<Object, Object> map)
         {
-            switch (value)
+            Type type = value?.GetType();
+            if (value is Object obj)
             {
-                case Object obj:
-                    return map.TryGetValue(obj, out Object mapped) ? mapped : obj;
-                case UnityEventBase unityEvent:
-                    return Activator.CreateInstance(unityEvent.GetType());
-                case Array array:
-                    var arrayCopy = (Array)array.Clone();
-                    if (!array.GetType().GetElementType().IsValueType)
-                    {
-                        for (int i = 0; i < arrayCopy.Length; i++)
-                        {
-                            arrayCopy.SetValue(Remap(arrayCopy.GetValue(i), map), i);
-                        }
-                    }
-                    return arrayCopy;
-                case IList list when value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>):
-                    var listCopy = (IList)Activator.CreateInstance(value.GetType());
-                    foreach (object item in list)
-                    {
-                        listCopy.Add(Remap(item, map));
-                    }
-                    return listCopy;
-                default:
-                    return value;
+                return map.TryGetValue(obj, out Object mapped) ? mapped : obj;
             }
+            if (value is Array array)
+            {
+                var copy = (Array)array.Clone();
+                for (int i = 0; i < copy.Length && !type.GetElementType().IsValueType; i++)
+                {
+                    copy.SetValue(Remap(copy.GetValue(i), map), i);
+                }
+                return copy;
+            }
+            if (type == null || !type.IsGenericType)
+            {
+                return value;
+            }
+            if (type.GetGenericTypeDefinition() == typeof(UnityEvent<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (object item in (IList)value)
+                {
+                    copy.Add(Remap(item, map));
+                }
+                return copy;
+            }
+            return value;
         }
 
-        internal static bool IsNull(Object obj)
-        {
-            return obj is null || obj.destroyed;
-        }
+        internal static bool IsNull(Object obj) => obj is null || obj.destroyed;
 
-        public static bool operator ==(Object x, Object y)
-        {
-            bool xNull = IsNull(x);
-            bool yNull = IsNull(y);
-            return xNull || yNull ? xNull && yNull : ReferenceEquals(x, y);
-        }
+        public static bool operator ==(Object x, Object y) => IsNull(x) || IsNull(y) ? IsNull(x) && IsNull(y) : ReferenceEquals(x, y);
 
-        public static bool operator !=(Object x, Object y)
-        {
-            return !(x == y);
-        }
+        public static bool operator !=(Object x, Object y) => !(x == y);
 
         /// <summary>True while the object exists (not null and not destroyed).</summary>
-        public static implicit operator bool(Object exists)
-        {
-            return !IsNull(exists);
-        }
+        public static implicit operator bool(Object exists) => !IsNull(exists);
 
-        public override bool Equals(object other)
-        {
-            return ReferenceEquals(this, other);
-        }
+        public override bool Equals(object other) => ReferenceEquals(this, other);
 
-        public override int GetHashCode()
-        {
-            return RuntimeHelpers.GetHashCode(this);
-        }
+        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
+        public override string ToString() => name + " (" + GetType().FullName + ")";
     }
 }

@@ -1,0 +1,12 @@
+// Stand-in for Unity's CanvasGroup (UnityEngine); not the engine.
+namespace UnityEngine
+{
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+
+        public bool interactable { get; set; } = true;
+
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in host for the Unity player loop (UnityEngine); not the engine.
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>Not Unity API: the host's entry point, in place of the engine's player loop.</summary>
+    public static class StandInHost
+    {
+        /// <summary>Sets Time.deltaTime, advances Time.time and sends Update to every MonoBehaviour that is enabled
+        /// and active in the hierarchy, in the order they were attached.</summary>
+        public static void RunFrame(float deltaTime)
+        {
+            Time.deltaTime = deltaTime;
+            Time.time += deltaTime;
+            foreach (MonoBehaviour behaviour in GameObject.liveComponents.OfType<MonoBehaviour>().ToList())
+            {
+                if (!behaviour.destroyed && !behaviour.dying && behaviour.live)
+                {
+                    Messages.Send(behaviour, "Update");
+                }
+            }
+        }
+    }
+}

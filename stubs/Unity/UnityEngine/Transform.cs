@@ -1,0 +1,75 @@
+// Stand-in for Unity's Transform (UnityEngine); not the engine.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>Place of a GameObject in the hierarchy; position = parent's position + localPosition.</summary>
+    public class Transform : Component
+    {
+        private Transform parentTransform;
+
+        internal List<Transform> children = new List<Transform>();
+
+        public Transform parent => parentTransform;
+
+        public int childCount => children.Count;
+
+        public Vector3 localPosition { get; set; }
+
+        public Vector3 position
+        {
+            get => parentTransform is null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform is null ? value : value - parentTransform.position;
+        }
+
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+
+        public Transform GetChild(int index) => children[index];
+
+        public void SetParent(Transform parent) => SetParent(parent, true);
+
+        /// <summary>Moves under parent (null: to the root); OnEnable/OnDisable follow the new active state.</summary>
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (!ReferenceEquals(parent, parentTransform))
+            {
+                Attach(parent, worldPositionStays);
+                gameObject.RefreshTree();
+            }
+        }
+
+        public int GetSiblingIndex() => parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
+
+        public void SetSiblingIndex(int index)
+        {
+            if (!(parentTransform is null))
+            {
+                parentTransform.children.Remove(this);
+                parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
+            }
+        }
+
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+        /// <summary>Moves under parent without sending any message.</summary>
+        internal void Attach(Transform parent, bool worldPositionStays)
+        {
+            Vector3 world = position;
+            parentTransform?.children.Remove(this);
+            parentTransform = parent;
+            parent?.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = world;
+            }
+        }
+
+        internal void ClearHierarchy()
+        {
+            parentTransform = null;
+            children = new List<Transform>();
+        }
+    }
+}
