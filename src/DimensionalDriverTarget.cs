@@ -1,18 +1,17 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A normalized movement (0 to 1) per dimension for the driver of a dimensional animatable, in
-/// dimension order.
+/// A normalized movement (0 to 1) per dimension, in dimension order, for a dimensional driver.
 /// </summary>
 public class DimensionalDriverTarget : IAnimatableDriverTarget
 {
     private readonly IAnimatableDriver driver;
-    public List<float> movements { get; private set; }
+    public List<float> dimensionMovements { get; private set; }
 
-    public DimensionalDriverTarget(IAnimatableDriver driver, List<float> movements)
+    public DimensionalDriverTarget(IAnimatableDriver driver, List<float> dimensionMovements)
     {
         this.driver = driver;
-        this.movements = movements;
+        this.dimensionMovements = dimensionMovements;
     }
 
     public IAnimatableDriver GetAnimatableDriver()

@@ -26,7 +26,7 @@ public class DimensionalMovementWrapperControlAxis : AbstractControlAxis
         DimensionalDriverTarget newTarget = new DimensionalDriverTarget(driver, movements);
         if (onInputCallback != null)
         {
-            List<float> before = (cachedPreInputTarget as DimensionalDriverTarget).movements;
+            List<float> before = (cachedPreInputTarget as DimensionalDriverTarget).dimensionMovements;
             for (int i = 0; i < movements.Count; i++)
             {
                 if (!Mathf.Approximately(before[i], movements[i]))
