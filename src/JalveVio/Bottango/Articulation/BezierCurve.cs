@@ -1,6 +1,5 @@
 namespace JalveVio.Bottango.Articulation
 {
-    using System;
     using UnityEngine;
 
     /// <summary>
@@ -45,8 +44,8 @@ namespace JalveVio.Bottango.Articulation
         /// </summary>
         public BezierCurve Trim(float startTimeInSeconds, float endTimeInSeconds)
         {
-            float from = GetParameterAtTime(Math.Max(startTimeInSeconds, StartTime));
-            float to = GetParameterAtTime(Math.Min(endTimeInSeconds, StartTime + Duration));
+            float from = GetParameterAtTime(Mathf.Max(startTimeInSeconds, StartTime));
+            float to = GetParameterAtTime(Mathf.Min(endTimeInSeconds, StartTime + Duration));
             Vector2[] head = Split(points, to, true);
             return new BezierCurve(to > 0f ? Split(head, from / to, false) : head);
         }

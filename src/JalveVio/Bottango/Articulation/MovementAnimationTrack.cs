@@ -1,6 +1,5 @@
 namespace JalveVio.Bottango.Articulation
 {
-    using System;
     using UnityEngine;
 
     /// <summary>
@@ -64,7 +63,7 @@ namespace JalveVio.Bottango.Articulation
 
         private static Tangent FitHandle(Tangent handle, float segmentDuration)
         {
-            float length = Math.Abs(handle.X);
+            float length = Mathf.Abs(handle.X);
             if (length <= segmentDuration)
             {
                 return handle;
