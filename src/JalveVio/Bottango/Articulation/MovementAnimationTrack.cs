@@ -17,7 +17,7 @@ namespace JalveVio.Bottango.Articulation
         /// <summary>
         /// Set when the track moves one dimension of a dimensional track.
         /// </summary>
-        public DimensionalAnimationTrack parentDimensionalTrack { get; set; }
+        public DimensionalAnimationTrack parentDimensionalTrack { get; internal set; }
 
         public MovementAnimationTrack(IAnimatable animatable, BotAnimationClip parentClip) : base(animatable, parentClip)
         {
