@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public static Vector3 one => new Vector3(1f, 1f, 1f);
 
+        public static Vector3 up => new Vector3(0f, 1f, 0f);
+
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);

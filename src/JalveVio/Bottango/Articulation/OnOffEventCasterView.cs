@@ -1,0 +1,6 @@
+namespace JalveVio.Bottango.Articulation
+{
+    public class OnOffEventCasterView : PartView
+    {
+    }
+}
