@@ -1,0 +1,128 @@
+// Stands in for a driver board (the microcontroller a driver talks to): it answers the studio's
+// line commands, keeps the effectors registered on it and logs what it is driven to on stderr.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+
+/// <summary>
+/// Arguments: [--port N [--host H]] [--version V] [--no-commands]. With a port it connects to the
+/// studio as a network client (host 127.0.0.1 unless given), otherwise it talks on stdin/stdout.
+/// </summary>
+public static class DriverBoard
+{
+    public static int Main(string[] args)
+    {
+        string version = "0.5.0b";
+        string host = "127.0.0.1";
+        int port = 0;
+        bool acceptsCommands = true;
+        for (int i = 0; i < args.Length; i++)
+        {
+            switch (args[i])
+            {
+                case "--version": version = args[++i]; break;
+                case "--host": host = args[++i]; break;
+                case "--port": port = int.Parse(args[++i]); break;
+                case "--no-commands": acceptsCommands = false; break;
+                default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
+            }
+        }
+
+        TextReader input = Console.In;
+        TextWriter output = Console.Out;
+        if (port != 0)
+        {
+            TcpClient client = Connect(host, port);
+            input = new StreamReader(client.GetStream());
+            output = new StreamWriter(client.GetStream()) { AutoFlush = true };
+        }
+        output.NewLine = "\n";
+        Log("ready");
+
+        Dictionary<string, bool?> effectors = new Dictionary<string, bool?>();
+        for (string line = input.ReadLine(); line != null; line = input.ReadLine())
+        {
+            string[] words = line.TrimEnd('\r').Split(' ', 3);
+            if (words[0] == "handshake")
+            {
+                output.WriteLine("handshake " + version + (acceptsCommands ? " commands" : " nocommands"));
+                Log("handshake");
+            }
+            else if (!acceptsCommands)
+            {
+                Log("ignored " + line);
+            }
+            else if (words[0] == "clear")
+            {
+                effectors.Clear();
+                Log("cleared");
+            }
+            else if (line.StartsWith("register onoff ") && words.Length == 3 && words[2].Length > 2)
+            {
+                string id = words[2].Substring(2);
+                effectors[id] = words[2][0] == '1';
+                Log("registered onoff " + id + (effectors[id] == true ? " on" : " off"));
+            }
+            else if (line.StartsWith("register trigger ") && words.Length == 3)
+            {
+                effectors[words[2]] = null;
+                Log("registered trigger " + words[2]);
+            }
+            else if (words[0] == "set" && words.Length == 3)
+            {
+                string id = words[2];
+                if (effectors.TryGetValue(id, out bool? on) && on.HasValue)
+                {
+                    effectors[id] = words[1] == "1";
+                    Log(id + (effectors[id] == true ? " on" : " off"));
+                }
+                else
+                {
+                    Log("no on/off effector " + id);
+                }
+            }
+            else if (words[0] == "fire" && words.Length >= 2)
+            {
+                string id = line.Substring(5);
+                Log(effectors.TryGetValue(id, out bool? on) && !on.HasValue ? id + " fired" : "no trigger effector " + id);
+            }
+            else if (words[0] == "remove" && words.Length >= 2)
+            {
+                effectors.Remove(line.Substring(7));
+                Log("removed " + line.Substring(7));
+            }
+            else
+            {
+                output.WriteLine("error unknown command: " + line);
+                Log("error " + line);
+            }
+        }
+        Log("closed");
+        return 0;
+    }
+
+    /// <summary>
+    /// Tries to reach the studio until it listens, like a board that retries after booting.
+    /// </summary>
+    private static TcpClient Connect(string host, int port)
+    {
+        while (true)
+        {
+            try
+            {
+                return new TcpClient(host, port);
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(200);
+            }
+        }
+    }
+
+    private static void Log(string message)
+    {
+        Console.Error.WriteLine(message);
+    }
+}
