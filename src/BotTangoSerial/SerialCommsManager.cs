@@ -36,7 +36,6 @@ namespace BotTangoSerial
         {
             foreach (SerialController controller in controllers.ToArray())
             {
-                controller.Update(Time.deltaTime);
                 SerialControllerMetaData metaData = controllerMetaData[controller];
                 if (masterLive && !metaData.Disabled && !metaData.Paused && !controller.IsOpen)
                 {
@@ -46,6 +45,7 @@ namespace BotTangoSerial
                         AttemptOpenSerialController(controller);
                     }
                 }
+                controller.Update(Time.deltaTime);
             }
         }
 

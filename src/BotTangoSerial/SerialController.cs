@@ -193,7 +193,6 @@ namespace BotTangoSerial
                 {
                     // The board went away (reset or unplugged): reconnect after the retry interval.
                     Close();
-                    retryTime = SerialCommsManager.RetryInterval;
                     SetStatus(SerialControllerStatus.Resetting);
                 }
                 else
@@ -284,7 +283,8 @@ namespace BotTangoSerial
         }
 
         /// <summary>
-        /// Closes the port or socket on a background task: a port can take long to close.
+        /// Closes the port or socket on a background task (a port can take long to close); a live
+        /// driver tries again after the retry interval.
         /// </summary>
         internal void Close()
         {
@@ -301,6 +301,7 @@ namespace BotTangoSerial
             received = null;
             writeLine = null;
             openPort = null;
+            retryTime = SerialCommsManager.RetryInterval;
             closing = Task.Run(() =>
             {
                 port?.Close();

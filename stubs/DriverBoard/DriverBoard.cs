@@ -30,17 +30,36 @@ public static class DriverBoard
             }
         }
 
-        TextReader input = Console.In;
-        TextWriter output = Console.Out;
-        if (port != 0)
+        if (port == 0)
         {
-            TcpClient client = Connect(host, port);
-            input = new StreamReader(client.GetStream());
-            output = new StreamWriter(client.GetStream()) { AutoFlush = true };
+            Console.Out.NewLine = "\n";
+            Serve(Console.In, Console.Out, version, acceptsCommands);
+            return 0;
         }
-        output.NewLine = "\n";
-        Log("ready");
+        // A networked board connects again whenever the studio drops it.
+        while (true)
+        {
+            using (TcpClient client = Connect(host, port))
+            {
+                StreamWriter output = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+                try
+                {
+                    Serve(new StreamReader(client.GetStream()), output, version, acceptsCommands);
+                }
+                catch (IOException)
+                {
+                    Log("closed");
+                }
+            }
+        }
+    }
 
+    /// <summary>
+    /// Answers the studio's lines until the link closes; a board starts with no effectors.
+    /// </summary>
+    private static void Serve(TextReader input, TextWriter output, string version, bool acceptsCommands)
+    {
+        Log("ready");
         Dictionary<string, bool?> effectors = new Dictionary<string, bool?>();
         for (string line = input.ReadLine(); line != null; line = input.ReadLine())
         {
@@ -100,7 +119,6 @@ public static class DriverBoard
             }
         }
         Log("closed");
-        return 0;
     }
 
     /// <summary>
