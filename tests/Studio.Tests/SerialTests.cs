@@ -139,6 +139,10 @@ public class SerialTests : IDisposable
 
         Assert.Equal(status, Meta(driver).Status);
         Assert.Same(driver, EventsManager.Instance.GetLastSentEvent<UIEvent_ControllerStatusChanged>().serialController);
+        manager.SetMasterLive(false);
+        Assert.Equal(SerialControllerStatus.MasterNotLive, Meta(driver).Status);
+        manager.SetMasterLive(true);
+        Assert.Equal(status, Meta(driver).Status);
         manager.SetControllerLive(driver, false);
         Assert.Equal(SerialControllerStatus.ControllerNotLive, Meta(driver).Status);
     }
