@@ -226,7 +226,7 @@ using JalveVio.Bottango.Articulation;
             // In live-input mode every recording animatable follows input before play starts. With
             // blending, only animatables without a track do, since the others have existing motion
             // to blend from.
-            if (controlScheme.SchemePrePostRecordingBehavior == ControlScheme.PrePostRecordingBehavior.LiveInput)
+            if (controlScheme.SchemePrePostRecordingBehavior == ControlScheme.PrePostRecordingBehavior.ShowInput)
             {
                 return animatables;
             }
@@ -291,7 +291,7 @@ using JalveVio.Bottango.Articulation;
         /// </summary>
         public List<IMovementCurve> GetAllPostRecordingMovementCurves(float workAreaEndTimeInSeconds)
         {
-            if (controlScheme.SchemePrePostRecordingBehavior == ControlScheme.PrePostRecordingBehavior.LiveInput)
+            if (controlScheme.SchemePrePostRecordingBehavior == ControlScheme.PrePostRecordingBehavior.ShowInput)
             {
                 return null;
             }

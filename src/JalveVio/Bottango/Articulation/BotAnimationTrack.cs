@@ -58,6 +58,24 @@ namespace JalveVio.Bottango.Articulation
         }
 
         /// <summary>
+        /// Replaces the keyframes from startFrame to endFrame with the recorded ones. The returned
+        /// step, already done, undoes and redoes that.
+        /// </summary>
+        public MultipleCommandWrapper InsertRecordedKeyframes(int startFrame, int endFrame, List<BotKeyframe> recordedKeyframes)
+        {
+            List<ICommandState> commandStates = new List<ICommandState>();
+            List<BotKeyframe> replacedKeyframes = keyframes.FindAll(keyframe => keyframe.Frame >= startFrame && keyframe.Frame <= endFrame);
+            if (replacedKeyframes.Count > 0)
+            {
+                RemoveKeyframes(replacedKeyframes);
+                commandStates.Add(new KeyframesAddedOrRemovedCommandState(this, replacedKeyframes, false));
+            }
+            AddKeyframes(recordedKeyframes);
+            commandStates.Add(new KeyframesAddedOrRemovedCommandState(this, recordedKeyframes, true));
+            return new MultipleCommandWrapper(commandStates, "Insert Recorded Keyframes");
+        }
+
+        /// <summary>
         /// Called after keyframe values were edited: restores frame order and tells the views.
         /// </summary>
         public void KeyframesChanged()

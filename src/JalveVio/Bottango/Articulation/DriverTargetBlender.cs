@@ -8,36 +8,46 @@ namespace JalveVio.Bottango.Articulation
     public static class DriverTargetBlender
     {
         /// <summary>
-        /// Movement targets give their weighted average; on/off and trigger targets cannot be mixed,
-        /// so the heaviest one is taken.
+        /// Movement targets give their weighted average, dimensional ones per dimension; on/off and
+        /// trigger targets cannot be mixed, so the heaviest one is taken.
         /// </summary>
         public static IAnimatableDriverTarget Blend(Dictionary<IAnimatableDriverTarget, float> targetsByWeight)
         {
             IAnimatableDriverTarget heaviest = null;
             float totalWeight = 0f;
-            float weightedMovement = 0f;
-            bool allMovements = true;
+            List<float> blended = null;
+            bool movements = true;
             foreach (KeyValuePair<IAnimatableDriverTarget, float> targetAndWeight in targetsByWeight)
             {
                 if (heaviest == null || targetAndWeight.Value > targetsByWeight[heaviest])
                 {
                     heaviest = targetAndWeight.Key;
                 }
+                List<float> targetMovements = targetAndWeight.Key is MovementDriverTarget movementTarget
+                    ? new List<float>() { movementTarget.targetMovement }
+                    : (targetAndWeight.Key as DimensionalDriverTarget)?.dimensionMovements;
+                movements &= targetMovements != null;
+                if (!movements)
+                {
+                    continue;
+                }
+                blended ??= new List<float>(new float[targetMovements.Count]);
+                for (int i = 0; i < blended.Count; i++)
+                {
+                    blended[i] += targetMovements[i] * targetAndWeight.Value;
+                }
                 totalWeight += targetAndWeight.Value;
-                if (targetAndWeight.Key is MovementDriverTarget movementTarget)
-                {
-                    weightedMovement += movementTarget.targetMovement * targetAndWeight.Value;
-                }
-                else
-                {
-                    allMovements = false;
-                }
             }
-            if (!allMovements)
+            if (!movements)
             {
                 return heaviest;
             }
-            return new MovementDriverTarget(heaviest.GetAnimatableDriver(), weightedMovement / totalWeight);
+            blended = blended.ConvertAll(movement => movement / totalWeight);
+            if (heaviest is DimensionalDriverTarget)
+            {
+                return new DimensionalDriverTarget(heaviest.GetAnimatableDriver(), blended);
+            }
+            return new MovementDriverTarget(heaviest.GetAnimatableDriver(), blended[0]);
         }
     }
 }
