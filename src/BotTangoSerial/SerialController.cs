@@ -23,6 +23,12 @@ namespace BotTangoSerial
         const float HandshakeTimeout = 3f;
 
         internal readonly List<SerialEffector> effectors = new List<SerialEffector>();
+
+        /// <summary>
+        /// The last lines the board sent, oldest first; OnLog tells of each new one.
+        /// </summary>
+        public readonly List<string> log = new List<string>();
+        public event Action<string> OnLog;
         internal SerialControllerMetaData metaData;
 
         /// <summary>
@@ -197,6 +203,12 @@ namespace BotTangoSerial
                 }
                 else
                 {
+                    if (log.Count == 500)
+                    {
+                        log.RemoveAt(0);
+                    }
+                    log.Add(line);
+                    OnLog?.Invoke(line);
                     HandleLine(line);
                 }
             }

@@ -5,8 +5,8 @@ namespace UnityEngine
     {
         internal GameObject owner;
 
-        // awoken: Awake was sent; live: OnEnable was sent and OnDisable not since.
-        internal bool awoken, live;
+        // awoken: Awake was sent; live: OnEnable was sent and OnDisable not since; started: Start was sent.
+        internal bool awoken, live, started;
 
         public GameObject gameObject => owner;
 
@@ -25,6 +25,20 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
+
+        /// <summary>Components that are a T here and in the ancestors, nearest first (active ones).</summary>
+        public T[] GetComponentsInParent<T>()
+        {
+            var found = new System.Collections.Generic.List<T>();
+            for (Transform level = transform; !(level is null); level = level.parent)
+            {
+                if (level.gameObject.activeInHierarchy)
+                {
+                    found.AddRange(level.gameObject.GetComponents<T>());
+                }
+            }
+            return found.ToArray();
+        }
 
         // Only a Behaviour can be switched off.
         internal virtual bool enabledSelf => true;

@@ -33,7 +33,7 @@ namespace UnityEngine
             foreach (Component original in source.components)
             {
                 var copy = (Component)original.ShallowCopy();
-                copy.awoken = copy.live = false;
+                copy.awoken = copy.live = copy.started = false;
                 Attach(copy);
                 map[original] = copy;
             }
