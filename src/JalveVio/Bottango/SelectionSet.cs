@@ -50,6 +50,14 @@ namespace JalveVio.Bottango
             return new List<ISelectable>(selected);
         }
 
+        /// <summary>
+        /// Every selectable that has views registered, with its views.
+        /// </summary>
+        public Dictionary<ISelectable, List<ISelectableView>> GetRegisteredViews()
+        {
+            return new Dictionary<ISelectable, List<ISelectableView>>(views);
+        }
+
         public void AddToSelection(ISelectable selectable)
         {
             AddToSelection(new List<ISelectable>() { selectable });

@@ -118,14 +118,14 @@ namespace JalveVio.Bottango.UI
                 // completeChange entries are skipped both for keyframe edits and for track add,
                 // remove and reorder.
                 if (StudioUndo.CommandStateIsOrContainsType<KeyframeEditedCommandState>(undoStackChanged.commandState) &&
-                    undoStackChanged.stackChangeType != StudioUndo.StackChangeType.completeChange)
+                    undoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.completeChange)
                 {
                     UpdateAllKeyframePositions();
                 }
                 if ((StudioUndo.CommandStateIsOrContainsType<AnimationTracksRemovedCommandState>(undoStackChanged.commandState) ||
                     StudioUndo.CommandStateIsOrContainsType<AnimationTrackAddedCommandState>(undoStackChanged.commandState) ||
                     StudioUndo.CommandStateIsOrContainsType<AnimationTracksIndexesChangedCommandState>(undoStackChanged.commandState)) &&
-                    undoStackChanged.stackChangeType != StudioUndo.StackChangeType.completeChange)
+                    undoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.completeChange)
                 {
                     foreach(BotKeyframe keyframe in keyframeViews.Keys)
                     {

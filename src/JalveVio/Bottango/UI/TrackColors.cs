@@ -1,0 +1,14 @@
+namespace JalveVio.Bottango.UI
+{
+    using System;
+    using UnityEngine;
+
+    /// <summary>
+    /// The colours one track is drawn with.
+    /// </summary>
+    [Serializable]
+    public class TrackColors
+    {
+        public Color primary;
+    }
+}
