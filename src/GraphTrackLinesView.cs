@@ -93,8 +93,8 @@ public class GraphTrackLinesView
             && (animationTrack as MovementAnimationTrack).parentDimensionalTrack == null)
         {
             trackMaximumSpeed = animationTrack.GetAnimatableDriver().GetMaximumSpeedOfMoveInSeconds(
-                (float)animationTrack.GetAnimatableDriver().GetMinimumTarget(),
-                (float)animationTrack.GetAnimatableDriver().GetMaximumTarget()
+                animationTrack.GetAnimatableDriver().GetMinimumTarget(),
+                animationTrack.GetAnimatableDriver().GetMaximumTarget()
             );
         }
 

@@ -3,12 +3,13 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>Sample data (one channel) that the host makes with Create and fills with SetData; nothing plays.</summary>
+    /// <summary>Sample data (channels interleaved) that the host makes with Create and fills with SetData; nothing plays.</summary>
     public sealed class AudioClip : Object
     {
         private float[] data = new float[0];
 
-        public int samples => data.Length;
+        public int samples => channels == 0 ? 0 : data.Length / channels;
+        public int channels { get; private set; }
 
         public int frequency { get; private set; }
 
@@ -16,7 +17,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, frequency = frequency, data = new float[lengthSamples * channels] };
+            return new AudioClip { name = name, frequency = frequency, channels = channels, data = new float[lengthSamples * channels] };
         }
 
         /// <summary>Copies the samples from offsetSamples on into data, as many as fit.</summary>
