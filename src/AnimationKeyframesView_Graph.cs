@@ -8,8 +8,7 @@ using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// The graph: keyframes placed by frame and value, the curve of each drawn movement track and the
-/// tangent handles of the selected movement keyframes. Draws the soloed tracks when there are
-/// any, else the selected clip's graphable tracks.
+/// tangent handles of the selected movement keyframes.
 /// </summary>
 public class AnimationKeyframesView_Graph : AnimationKeyframesView, IPointerClickHandler
 {
@@ -79,14 +78,18 @@ public class AnimationKeyframesView_Graph : AnimationKeyframesView, IPointerClic
         return GetTracksToDraw(GetSoloedTracks());
     }
 
+    /// <summary>
+    /// The selected clip's soloed tracks when it has any, else its graphable tracks, in clip order.
+    /// </summary>
     private List<BotAnimationTrack> GetTracksToDraw(List<BotAnimationTrack> soloedTracks)
     {
-        if (soloedTracks.Count > 0)
-        {
-            return new List<BotAnimationTrack>(soloedTracks);
-        }
         BotAnimationClip clip = AnimationManager.Instance.selectedAnimationClip;
-        return clip == null ? new List<BotAnimationTrack>() : clip.animationTracks.FindAll(track => track.IsGraphable());
+        if (clip == null)
+        {
+            return new List<BotAnimationTrack>();
+        }
+        List<BotAnimationTrack> soloedClipTracks = clip.animationTracks.FindAll(soloedTracks.Contains);
+        return soloedClipTracks.Count > 0 ? soloedClipTracks : clip.animationTracks.FindAll(track => track.IsGraphable());
     }
 
     protected override void HandleSoloChanged(List<BotAnimationTrack> addedTracks, List<BotAnimationTrack> removedTracks, List<BotAnimationTrack> soloedTracks)

@@ -7,46 +7,42 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI.Extensions;
 using Xunit;
+using HandleType = JalveVio.Bottango.Articulation.MovementKeyframe.KeyframeHandleType;
 
 public class GraphViewTests : IDisposable
 {
     private readonly ViewScene scene = new ViewScene();
 
-    public void Dispose()
-    {
-        scene.Dispose();
-    }
+    public void Dispose() => scene.Dispose();
 
-    private List<UILineRenderer> Lines() => scene.content.GetComponentsInChildren<UILineRenderer>().ToList();
+    private UILineRenderer[] Lines() => scene.content.gameObject.GetComponentsInChildren<UILineRenderer>();
+
+    private KeyframeHandle Handle(BotKeyframe keyframe, bool inTangent) => scene.content.gameObject.GetComponentsInChildren<KeyframeHandle>(true).Single(handle => handle.keyframe == keyframe && handle.inTangent == inTangent);
 
     private static void Near(Vector2 expected, Vector2 actual)
     {
-        Assert.True(expected == actual, $"{expected} != {actual}");
+        Assert.Equal(expected.x, actual.x, 3);
+        Assert.Equal(expected.y, actual.y, 3);
     }
-
-    private KeyframeHandle Handle(BotKeyframe keyframe, bool inTangent) => scene.content.GetComponentsInChildren<KeyframeHandle>(true).Single(handle => handle.keyframe == keyframe && handle.inTangent == inTangent);
 
     [Fact]
     public void TrackLinesAreBezierPointsSplitOverRenderersWithTheSpeedSlope()
     {
-        // 3000 segments a curve: 24000 vertices a keyframe, so two keyframes a renderer.
+        // 3000 segments a curve make 24000 vertices a keyframe: two keyframes a renderer.
         scene.lineTemplate.BezierSegmentsPerCurve = 3000;
-        MovementKeyframe k0 = new MovementKeyframe(0, 0f), k1 = new MovementKeyframe(10, 1f), k2 = new MovementKeyframe(20, 0.5f);
-        BotAnimationTrack track = scene.Track(scene.Part<Motor>(), k0, k1, k2);
+        MovementKeyframe k2 = new MovementKeyframe(20, 0.5f);
+        BotAnimationTrack track = scene.Track(scene.Part<Motor>(), new MovementKeyframe(0, 0f), new MovementKeyframe(10, 1f), k2);
         scene.Start();
 
-        List<UILineRenderer> lines = Lines();
-        Assert.Equal(new[] { 7, 1 }, lines.Select(line => line.Points.Length));
-        Vector2[] points = lines[0].Points;
-        Assert.Equal(new Vector2(55f, 20f), points[0]);
+        Assert.Equal(new[] { 7, 1 }, Lines().Select(line => line.Points.Length));
+        Vector2[] points = Lines()[0].Points;
+        Assert.Equal(new[] { new Vector2(55f, 20f), new Vector2(155f, 220f), new Vector2(255f, 120f) }, new[] { points[0], points[3], points[6] });
         Near(new Vector2(55f + 100f / 3f, 20f + 200f / 3f), points[1]);
         Near(new Vector2(155f - 100f / 3f, 220f - 200f / 3f), points[2]);
-        Assert.Equal(new Vector2(155f, 220f), points[3]);
-        Assert.Equal(new Vector2(255f, 120f), points[6]);
 
-        // A full move takes the motor 0.5 s, 50 px: the slope may reach 200 px over 50.
-        Assert.True(lines[0].invalidIfGreaterThanSlope);
-        Assert.Equal(4f, lines[0].maxValidSlope);
+        // The motor's full move takes 0.5 s, 50 px: the slope may reach 200 px over 50.
+        Assert.True(Lines()[0].invalidIfGreaterThanSlope);
+        Assert.Equal(4f, Lines()[0].maxValidSlope);
         scene.time.SetZoom(2f);
         Assert.Equal(2f, Lines()[0].maxValidSlope);
 
@@ -64,39 +60,34 @@ public class GraphViewTests : IDisposable
     [InlineData(4, true, false)]
     public void HandlesShowByHandleTypeExceptBeforeTheFirstAndAfterTheLast(int index, bool inShown, bool outShown)
     {
-        MovementKeyframe.KeyframeHandleType[] types =
-        {
-            MovementKeyframe.KeyframeHandleType.Free, MovementKeyframe.KeyframeHandleType.Free, MovementKeyframe.KeyframeHandleType.LinearOut,
-            MovementKeyframe.KeyframeHandleType.LinearIn, MovementKeyframe.KeyframeHandleType.Free,
-        };
+        HandleType[] types = { HandleType.Free, HandleType.Free, HandleType.LinearOut, HandleType.LinearIn, HandleType.Free };
         MovementKeyframe[] keyframes = types.Select((type, i) => new MovementKeyframe(i * 10, 0.5f) { HandleType = type }).ToArray();
         scene.Track(scene.Part<ArticulationJoint>(), keyframes);
         scene.Start();
 
         StudioSelectionManager.Instance.KeyframeSelectionSet.SetSelection(keyframes[index]);
         Assert.Equal((inShown, outShown), (Handle(keyframes[index], true).gameObject.activeSelf, Handle(keyframes[index], false).gameObject.activeSelf));
-        keyframes[index].HandleType = MovementKeyframe.KeyframeHandleType.LinearBoth;
+        keyframes[index].HandleType = HandleType.LinearBoth;
         keyframes[index].animationTrack.KeyframesChanged();
         Assert.False(Handle(keyframes[index], true).gameObject.activeSelf || Handle(keyframes[index], false).gameObject.activeSelf);
         StudioSelectionManager.Instance.KeyframeSelectionSet.ClearSelection();
-        Assert.Empty(scene.content.GetComponentsInChildren<KeyframeHandle>(true).Where(handle => handle.keyframe != null));
+        Assert.DoesNotContain(scene.content.gameObject.GetComponentsInChildren<KeyframeHandle>(true), handle => handle.keyframe != null);
     }
 
     [Fact]
     public void DraggingAHandleSetsItsTangentAsOneUndoableStep()
     {
-        MovementKeyframe k1 = new MovementKeyframe(10, 1f) { HandleType = MovementKeyframe.KeyframeHandleType.Free, OutTangent = new Tangent(0.2f, 0.1f) };
+        MovementKeyframe k1 = new MovementKeyframe(10, 1f) { HandleType = HandleType.Free, OutTangent = new Tangent(0.2f, 0.1f) };
         scene.Track(scene.Part<ArticulationJoint>(), new MovementKeyframe(0, 0f), k1, new MovementKeyframe(20, 0f));
         scene.Start();
         StudioSelectionManager.Instance.KeyframeSelectionSet.SetSelection(k1);
         KeyframeHandle handle = Handle(k1, false);
         Near(new Vector2(175f, 240f), (handle.transform as RectTransform).anchoredPosition);
 
-        // The pointer takes the handle 0.1 s later and 0.1 lower; an out handle never goes before its keyframe.
+        // Grabbed 1 px off its centre, the handle goes 0.1 s later and 0.1 lower; an out handle never goes before its keyframe.
         handle.OnBeginDrag(new PointerEventData { position = new Vector2(176f, 241f) });
         handle.OnDrag(new PointerEventData { position = new Vector2(186f, 221f) });
-        Assert.Equal(0.3f, k1.OutTangent.X, 4);
-        Assert.Equal(0f, k1.OutTangent.Y, 4);
+        Assert.Equal((0.3f, 0f), (MathF.Round(k1.OutTangent.X, 4), MathF.Round(k1.OutTangent.Y, 4)));
         Near(new Vector2(185f, 220f), (handle.transform as RectTransform).anchoredPosition);
         handle.OnDrag(new PointerEventData { position = new Vector2(100f, 221f) });
         handle.OnEndDrag(new PointerEventData());

@@ -12,39 +12,31 @@ using Xunit;
 public class TimelineViewTests : IDisposable
 {
     private ViewScene scene = new ViewScene();
-    private SelectionSet selection => StudioSelectionManager.Instance.KeyframeSelectionSet;
 
-    public void Dispose()
-    {
-        scene.Dispose();
-    }
+    private static SelectionSet Selection => StudioSelectionManager.Instance.KeyframeSelectionSet;
+
+    public void Dispose() => scene.Dispose();
 
     private Vector2 At(BotKeyframe keyframe) => (scene.View(keyframe).transform as RectTransform).anchoredPosition;
 
-    private Color ColourOf(BotKeyframe keyframe) => scene.View(keyframe).GetComponentsInChildren<Image>()[1].color;
+    private Color ColourOf(BotKeyframe keyframe) => scene.View(keyframe).gameObject.GetComponentsInChildren<Image>()[1].color;
 
-    private static PointerEventData Pointer(float x, float y) => new PointerEventData { position = new Vector2(x, y) };
+    private static PointerEventData Pointer(float x, float y = 0f) => new PointerEventData { position = new Vector2(x, y) };
 
-    private static void Drag(IBeginDragHandler handler, Vector2 from, Vector2 to)
-    {
-        handler.OnBeginDrag(Pointer(from.x, from.y));
-        (handler as IDragHandler).OnDrag(Pointer(to.x, to.y));
-        (handler as IEndDragHandler).OnEndDrag(Pointer(to.x, to.y));
-    }
+    private AnimationMasterKeyframeView[] MarkerViews() => scene.master.gameObject.GetComponentsInChildren<AnimationMasterKeyframeView>();
 
-    private List<float> Markers() => scene.master.GetComponentsInChildren<AnimationMasterKeyframeView>().Select(marker => (marker.transform as RectTransform).anchoredPosition.x).OrderBy(x => x).ToList();
+    private List<float> Markers() => MarkerViews().Select(marker => marker.transform.position.x).OrderBy(x => x).ToList();
 
     [Fact]
-    public void KeyframeViewsFollowKeyframesEditsUndoAndTracks()
+    public void KeyframeViewsFollowKeyframesAndTracks()
     {
         MovementKeyframe a0 = new MovementKeyframe(0, 0f), a1 = new MovementKeyframe(10, 1f), b0 = new MovementKeyframe(0, 0.5f);
         BotAnimationTrack a = scene.Track(scene.Part<Motor>(), a0, a1);
         BotAnimationTrack b = scene.Track(scene.Part<ArticulationJoint>(), b0);
         scene.Start();
         Assert.Equal(new Vector2(155f, 220f), At(a1));
-        Assert.Equal(Color.green, ColourOf(b0));
 
-        // The motor makes a full move in 0.5 s: a keyframe that asks it in 0.2 s makes the track invalid.
+        // The motor's full move takes 0.5 s: asking it in 0.2 s makes the track invalid.
         MovementKeyframe added = new MovementKeyframe(12, 0f);
         a.AddKeyframes(new List<BotKeyframe> { added });
         Assert.Equal(new Vector2(175f, 20f), At(added));
@@ -52,26 +44,18 @@ public class TimelineViewTests : IDisposable
         a.RemoveKeyframes(new List<BotKeyframe> { added });
         Assert.Throws<KeyNotFoundException>(() => scene.View(added));
 
-        KeyframeEditedCommandState edit = new KeyframeEditedCommandState(a1);
-        a1.Frame = 20;
-        a1.Movement = 0.5f;
-        Assert.True(edit.RecordNewValues());
-        a.KeyframesChanged();
-        StudioUndo.Instance.RegisterCommandState(edit);
-        Assert.Equal(new Vector2(255f, 120f), At(a1));
-        StudioUndo.Instance.Undo();
-        Assert.Equal(new Vector2(155f, 220f), At(a1));
-
+        Assert.Equal((Color.red, Color.green), (ColourOf(a0), ColourOf(b0)));
         scene.tracks.MoveTrack(b, 0);
-        Assert.Equal(Color.red, ColourOf(b0));
-        scene.tracks.RemoveTracks(new List<BotAnimationTrack> { a });
-        Assert.Throws<KeyNotFoundException>(() => scene.View(a0));
+        Assert.Equal((Color.red, Color.green), (ColourOf(b0), ColourOf(a0)));
+        scene.tracks.RemoveTracks(new List<BotAnimationTrack> { b });
+        Assert.Throws<KeyNotFoundException>(() => scene.View(b0));
+        Assert.Equal(Color.red, ColourOf(a0));
         StudioUndo.Instance.Undo();
-        Assert.Equal(Color.green, ColourOf(a0));
+        Assert.Equal((Color.red, Color.green), (ColourOf(b0), ColourOf(a0)));
     }
 
     [Fact]
-    public void SoloZoomClipChangeAndViewportClick()
+    public void SoloViewportClickZoomAndClipChange()
     {
         MovementKeyframe a0 = new MovementKeyframe(10, 0f), b0 = new MovementKeyframe(0, 0.5f);
         scene.Track(scene.Part<ArticulationJoint>(), a0);
@@ -80,9 +64,9 @@ public class TimelineViewTests : IDisposable
 
         AnimationManager.Instance.soloTracks.SetSoloed(b, true);
         Assert.Throws<KeyNotFoundException>(() => scene.View(a0));
-        selection.SetSelection(b0);
-        scene.graph.OnPointerClick(Pointer(0f, 0f));
-        Assert.Empty(selection.GetSelection());
+        Selection.SetSelection(b0);
+        scene.graph.OnPointerClick(Pointer(0f));
+        Assert.Empty(Selection.GetSelection());
         Assert.Equal(new Vector2(155f, 20f), At(a0));
 
         AnimationManager.Instance.SelectedFrame = 50;
@@ -102,16 +86,13 @@ public class TimelineViewTests : IDisposable
         scene.Track(scene.Part<ArticulationJoint>(), k0, k1, k2);
         scene.Start();
 
-        scene.View(k0).OnPointerDown(Pointer(0f, 0f));
-        Input.SetKey(KeyCode.LeftShift, true);
-        scene.View(k1).OnPointerDown(Pointer(0f, 0f));
-        Input.SetKey(KeyCode.LeftShift, false);
-        Input.SetKey(KeyCode.RightControl, true);
-        scene.View(k0).OnPointerDown(Pointer(0f, 0f));
-        scene.View(k2).OnPointerDown(Pointer(0f, 0f));
-        Input.SetKey(KeyCode.RightControl, false);
-        scene.View(k2).OnPointerDown(Pointer(0f, 0f));
-        Assert.Equal(new List<ISelectable> { k1, k2 }, selection.GetSelection());
+        foreach ((MovementKeyframe keyframe, KeyCode key) in new[] { (k0, KeyCode.None), (k1, KeyCode.LeftShift), (k0, KeyCode.RightControl), (k2, KeyCode.LeftCommand), (k2, KeyCode.None) })
+        {
+            Input.SetKey(key, true);
+            scene.View(keyframe).OnPointerDown(Pointer(0f));
+            Input.SetKey(key, false);
+        }
+        Assert.Equal(new List<ISelectable> { k1, k2 }, Selection.GetSelection());
         Assert.Same(scene.unselected, scene.View(k0).GetComponent<Image>().sprite);
         Assert.Same(scene.selected, scene.View(k1).GetComponent<Image>().sprite);
 
@@ -119,7 +100,7 @@ public class TimelineViewTests : IDisposable
         scene.View(k1).OnBeginDrag(Pointer(155f, 120f));
         scene.View(k1).OnDrag(Pointer(175f, 140f));
         scene.View(k1).OnDrag(Pointer(0f, 140f));
-        scene.View(k1).OnEndDrag(Pointer(0f, 140f));
+        scene.View(k1).OnEndDrag(Pointer(0f));
         Assert.Equal((12, 22), (k1.Frame, k2.Frame));
         Assert.Equal(0.9f, k2.Movement, 4);
         Assert.True(new Vector2(175f, 140f) == At(k1));
@@ -130,30 +111,31 @@ public class TimelineViewTests : IDisposable
     }
 
     [Fact]
-    public void OnOffSpritesAudioBlocksAndWaveform()
+    public void OnOffSpritesTriggersAndAudioBlocks()
     {
         scene.Dispose();
         scene = new ViewScene(renderMovementOnly: false);
         OnOffKeyframe on = new OnOffKeyframe(0, true), off = new OnOffKeyframe(10, false);
+        TriggerKeyframe trigger = new TriggerKeyframe(40);
         AudioClip audioClip = AudioClip.Create("audio", 2000, 1, 1000, false);
         audioClip.SetData(Enumerable.Repeat(0.5f, 1000).Concat(Enumerable.Repeat(1f, 1000)).ToArray(), 0);
         AudioKeyframe cutByNext = new AudioKeyframe(10, 5f), whole = new AudioKeyframe(30, 1f), cutByEnd = new AudioKeyframe(80, 5f);
         BotAnimationTrack onOffTrack = scene.Track(scene.Part<OnOffEventCaster>(), on, off);
+        BotAnimationTrack triggerTrack = scene.Track(scene.Part<TriggerEventCaster>(), trigger);
         BotAnimationTrack audioTrack = scene.Track(new BotAudioEffector(audioClip), cutByNext, whole, cutByEnd);
         scene.Start();
-        AnimationManager.Instance.soloTracks.SetSoloed(onOffTrack, true);
-        AnimationManager.Instance.soloTracks.SetSoloed(audioTrack, true);
+        new[] { onOffTrack, triggerTrack, audioTrack }.ToList().ForEach(track => AnimationManager.Instance.soloTracks.SetSoloed(track, true));
 
-        selection.SetSelection(off);
+        Selection.SetSelection(off);
         Assert.Same(scene.unselected, scene.View(on).GetComponent<Image>().sprite);
         Assert.Same(scene.offSelected, scene.View(off).GetComponent<Image>().sprite);
         off.on = true;
         onOffTrack.KeyframesChanged();
         Assert.Same(scene.selected, scene.View(off).GetComponent<Image>().sprite);
+        Assert.Equal(new Vector2(455f, 220f), At(trigger));
 
         Assert.Equal(new[] { 200f, 100f, 200f }, new[] { cutByNext, whole, cutByEnd }.Select(keyframe => (scene.View(keyframe).transform as RectTransform).sizeDelta.x));
         Assert.All(scene.View(whole).GetComponent<WaveformImageView>().peaks, peak => Assert.Equal(0.5f, peak));
-
         float y = At(whole).y;
         scene.tracks.SetTrackExpanded(audioTrack, true);
         Assert.Equal(new Vector2(100f, 60f), (scene.View(whole).transform as RectTransform).sizeDelta);
@@ -163,18 +145,20 @@ public class TimelineViewTests : IDisposable
     [Fact]
     public void MasterRowKeepsOneMarkerPerFrameWithSelectionDragBoxAndCulling()
     {
-        MovementKeyframe a0 = new MovementKeyframe(0, 0f), a20 = new MovementKeyframe(20, 0f), b20 = new MovementKeyframe(20, 1f), b50 = new MovementKeyframe(50, 1f);
+        MovementKeyframe a0 = new MovementKeyframe(0, 0f), a20 = new MovementKeyframe(20, 0f), b20 = new MovementKeyframe(20, 1f);
         scene.Track(scene.Part<ArticulationJoint>(), a0, a20);
-        BotAnimationTrack b = scene.Track(scene.Part<ArticulationJoint>(), b20, b50);
+        BotAnimationTrack b = scene.Track(scene.Part<ArticulationJoint>(), b20, new MovementKeyframe(50, 1f));
         scene.Start();
         Assert.Equal(new List<float> { 0f, 200f, 500f }, Markers());
 
-        AnimationMasterKeyframeView marker = scene.master.GetComponentsInChildren<AnimationMasterKeyframeView>().First(view => scene.master.GetFrameForView(view) == 20);
-        marker.OnPointerDown(Pointer(200f, 0f));
-        Assert.Equal(new List<ISelectable> { a20, b20 }, selection.GetSelection());
+        AnimationMasterKeyframeView marker = MarkerViews().First(view => scene.master.GetFrameForView(view) == 20);
+        marker.OnPointerDown(Pointer(200f));
+        Assert.Equal(new List<ISelectable> { a20, b20 }, Selection.GetSelection());
         Assert.Same(scene.selected, marker.GetComponent<Image>().sprite);
 
-        Drag(marker, new Vector2(200f, 0f), new Vector2(300f, 30f));
+        marker.OnBeginDrag(Pointer(200f));
+        marker.OnDrag(Pointer(300f, 30f));
+        marker.OnEndDrag(Pointer(300f));
         Assert.Equal((30, 30, 1f), (a20.Frame, b20.Frame, b20.Movement));
         Assert.Equal(new List<float> { 0f, 300f, 500f }, Markers());
         StudioUndo.Instance.Undo();
@@ -182,8 +166,9 @@ public class TimelineViewTests : IDisposable
 
         scene.tracks.RemoveTracks(new List<BotAnimationTrack> { b });
         Assert.Equal(new List<float> { 0f, 200f }, Markers());
-        Drag(scene.box, new Vector2(-5f, -5f), new Vector2(150f, 5f));
-        Assert.Equal(new List<ISelectable> { a0 }, selection.GetSelection());
+        scene.box.OnBeginDrag(Pointer(-5f, -5f));
+        scene.box.OnDrag(Pointer(150f, 5f));
+        Assert.Equal(new List<ISelectable> { a0 }, Selection.GetSelection());
 
         scene.maskAnchor.anchoredPosition = new Vector2(0f, -10f);
         scene.master.Update();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using JalveVio.Bottango;
 using JalveVio.Bottango.Articulation;
 using JalveVio.Bottango.UI;
 using JalveVio.Core.Events;
@@ -10,15 +9,15 @@ using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 
 /// <summary>
-/// The animation panel wired as the studio's scene wires it (graph, master row, drag handler, box
-/// selection), over a clip of 100 frames at 10 fps: 10 px a frame, movement 0..1 at y 20..220.
+/// The animation panel wired as the scene wires it, over a clip of 100 frames at 10 fps:
+/// 10 px a frame, 55 px graph offset, movement 0..1 at y 20..220.
 /// </summary>
 internal sealed class ViewScene : IDisposable
 {
     public readonly BotAnimationClip clip = new BotAnimationClip("clip", 10, 100);
-    public readonly Sprite selected = new Sprite(), unselected = new Sprite(), offSelected = new Sprite(), offUnselected = new Sprite();
-    public readonly GameObject root = new GameObject("Panel");
-    public readonly RectTransform content;
+    public readonly Sprite selected = new Sprite(), unselected = new Sprite(), offSelected = new Sprite();
+    public readonly GameObject root = new GameObject();
+    public readonly RectTransform content, maskAnchor;
     public readonly AnimationPanel panel;
     public readonly AnimationKeyframesView_Graph graph;
     public readonly AnimationMasterKeyframesView master;
@@ -27,55 +26,46 @@ internal sealed class ViewScene : IDisposable
     public readonly UIBoxSelection box;
     public readonly UILineRenderer lineTemplate;
     public readonly ScrollRect scroll;
-    public readonly RectTransform maskAnchor;
 
     public ViewScene(bool renderMovementOnly = true)
     {
         new EventsManager();
         new StudioUndo();
-        new StudioSelectionManager();
+        new JalveVio.Bottango.StudioSelectionManager();
         new AnimationManager().selectedAnimationClip = clip;
         new PartDepot();
         root.SetActive(false);
         time = Add<TimeStampView>(root);
-        AnimationTrackColors colors = Add<AnimationTrackColors>(root, ("trackColors", new List<TrackColors>
-        {
-            new TrackColors { primary = Color.red }, new TrackColors { primary = Color.green }, new TrackColors { primary = Color.white },
-        }));
         tracks = Add<AnimationTracksView>(root);
         scroll = Add<ScrollRect>(root);
-        Add<ScrollListMatcherOrchestrator>(root, ("leader", Add<ScrollRect>(root)), ("matchers", new List<ScrollRect>()));
-        box = Add<UIBoxSelection>(root, ("box", Add<RectTransform>(root)));
+        Add<ScrollListMatcherOrchestrator>(root);
+        box = Add<UIBoxSelection>(root);
         graph = Add<AnimationKeyframesView_Graph>(root);
         (graph.transform as RectTransform).sizeDelta = new Vector2(1000f, 240f);
         content = Add<RectTransform>(graph.gameObject);
-        lineTemplate = Template<UILineRenderer>(content);
-        KeyframeHandle handle = Template<KeyframeHandle>(content, ("container", content), ("graphView", graph));
-        Set(graph, ("renderMovementOnly", renderMovementOnly), ("scrollRect", scroll), ("timeStampView", time), ("tracksView", tracks),
-            ("colors", colors), ("keyframeSpawnParent", content), ("boxSelection", box), ("lineTemplate", lineTemplate),
-            ("handleLineTemplate", Template<UILineRenderer>(content)), ("handleTemplate", handle), ("errorableSprite", new Sprite()), ("solidSprite", new Sprite()),
-            ("keyframeViewTemplate", KeyframeTemplate<AnimationKeyframeView>(colors)),
-            ("keyframeViewTemplateTrigger", KeyframeTemplate<AnimationKeyframeView>(colors)),
-            ("keyframeViewTemplateOnOff", KeyframeTemplate<AnimationKeyframeViewOnOff>(colors, ("offSelectedSprite", offSelected), ("offUnselectedSprite", offUnselected))),
-            ("keyframeViewTemplateAudio", KeyframeTemplate<AnimationKeyframeViewAudio>(colors, ("timeStampView", time), ("tracksView", tracks), ("startSizeY", 20f), ("expandedSizeY", 60f))));
-        master = Add<AnimationMasterKeyframesView>(root, ("timeStampView", time), ("maskAnchor", maskAnchor = Add<RectTransform>(root)));
-        AnimationMasterKeyframeView marker = Template<AnimationMasterKeyframeView>(root.transform,
-            ("masterKeyframesView", master), ("container", content), ("boxSelection", box), ("selectedSprite", selected), ("unselectedSprite", unselected));
-        Set(marker, ("selectedImageAlt", marker.gameObject.AddComponent<Image>()), ("canvasGroup", marker.gameObject.AddComponent<CanvasGroup>()));
-        Set(master, ("cullCanvasGroup", master.gameObject.AddComponent<CanvasGroup>()), ("keyframeTemplate", marker.gameObject));
-        Add<KeyframeDragHandler>(root, ("timeStampView", time), ("graphView", graph));
-        panel = root.AddComponent<AnimationPanel>();
-        Set(panel, ("keyframesViews", new List<AnimationKeyframesView> { graph }), ("masterKeyframesView", master));
+        master = Add<AnimationMasterKeyframesView>(root);
+        Add<KeyframeDragHandler>(root);
+        panel = Add<AnimationPanel>(root);
+        (string, object)[] sceneFields =
+        {
+            ("renderMovementOnly", renderMovementOnly), ("scrollRect", scroll), ("leader", scroll), ("timeStampView", time), ("tracksView", tracks),
+            ("colors", Add<AnimationTrackColors>(root)), ("trackColors", new List<TrackColors> { new TrackColors { primary = Color.red }, new TrackColors { primary = Color.green } }),
+            ("keyframeSpawnParent", content), ("container", content), ("boxSelection", box), ("box", Add<RectTransform>(root)), ("graphView", graph),
+            ("masterKeyframesView", master), ("keyframesViews", new List<AnimationKeyframesView> { graph }), ("maskAnchor", maskAnchor = Add<RectTransform>(root)),
+            ("lineTemplate", lineTemplate = Add<UILineRenderer>(content.gameObject, false)), ("handleLineTemplate", Add<UILineRenderer>(content.gameObject, false)),
+            ("handleTemplate", Add<KeyframeHandle>(content.gameObject, false)), ("keyframeViewTemplate", Add<AnimationKeyframeView>(content.gameObject, false)),
+            ("keyframeViewTemplateTrigger", Add<AnimationKeyframeView>(content.gameObject, false)), ("keyframeViewTemplateOnOff", Add<AnimationKeyframeViewOnOff>(content.gameObject, false)),
+            ("keyframeViewTemplateAudio", Add<AnimationKeyframeViewAudio>(content.gameObject, false)), ("keyframeTemplate", Add<AnimationMasterKeyframeView>(root, false).gameObject),
+            ("selectedSprite", selected), ("unselectedSprite", unselected), ("offSelectedSprite", offSelected), ("validColor", Color.white), ("invalidColor", Color.black),
+            ("startSizeY", 20f), ("expandedSizeY", 60f),
+        };
+        foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            Set(behaviour, sceneFields);
+        }
     }
 
-    /// <summary>
-    /// Wakes the scene; the tracks and keyframes already in the clip are drawn.
-    /// </summary>
-    public ViewScene Start()
-    {
-        root.SetActive(true);
-        return this;
-    }
+    public void Start() => root.SetActive(true);
 
     public BotAnimationTrack Track(IAnimatable animatable, params BotKeyframe[] keyframes)
     {
@@ -85,50 +75,33 @@ internal sealed class ViewScene : IDisposable
         return track;
     }
 
-    public T Part<T>() where T : Part, new()
-    {
-        return PartDepot.Instance.CreatePart<T>(null, Vector3.zero, Quaternion.identity);
-    }
+    public T Part<T>() where T : Part, new() => PartDepot.Instance.CreatePart<T>(null, Vector3.zero, Quaternion.identity);
 
-    public AnimationKeyframeView View(BotKeyframe keyframe)
-    {
-        return graph.GetViewForKeyframe(keyframe);
-    }
+    public AnimationKeyframeView View(BotKeyframe keyframe) => graph.GetViewForKeyframe(keyframe);
 
-    public void Dispose()
-    {
-        UnityEngine.Object.Destroy(root);
-    }
+    public void Dispose() => UnityEngine.Object.Destroy(root);
 
-    private T KeyframeTemplate<T>(AnimationTrackColors colors, params (string, object)[] fields) where T : AnimationKeyframeView
-    {
-        T view = Template<T>(content, fields);
-        view.gameObject.AddComponent<WaveformImageView>();
-        Set(view, ("container", content), ("colors", colors), ("keyframeImage", view.gameObject.AddComponent<Image>()),
-            ("trackColorizeImages", new List<Image> { Add<Image>(view.gameObject) }), ("validColor", Color.white), ("invalidColor", Color.black),
-            ("selectedSprite", selected), ("unselectedSprite", unselected), ("cullCanvasGroup", view.gameObject.AddComponent<CanvasGroup>()),
-            ("waveformImageView", view.GetComponent<WaveformImageView>()));
-        return view;
-    }
-
-    private static T Template<T>(Transform parent, params (string, object)[] fields) where T : Component
-    {
-        T template = Add<T>(parent.gameObject, fields);
-        template.gameObject.SetActive(false);
-        return template;
-    }
-
-    private static T Add<T>(GameObject parent, params (string, object)[] fields) where T : Component
+    /// <summary>
+    /// A child object with a T; keyframe views and the master row and its markers also get their
+    /// own images, canvas group and waveform.
+    /// </summary>
+    private static T Add<T>(GameObject parent, bool active = true) where T : Component
     {
         GameObject gameObject = new GameObject(typeof(T).Name);
         gameObject.transform.SetParent(parent.transform, false);
-        T component = typeof(T) == typeof(RectTransform) ? gameObject.transform as T : gameObject.AddComponent<T>();
-        Set(component, fields);
+        gameObject.SetActive(active);
+        T component = gameObject.transform as T ?? gameObject.AddComponent<T>();
+        if (component is AnimationKeyframeView or AnimationMasterKeyframeView or AnimationMasterKeyframesView)
+        {
+            Set(component, ("keyframeImage", gameObject.AddComponent<Image>()), ("selectedImageAlt", gameObject.GetComponent<Image>()),
+                ("trackColorizeImages", new List<Image> { Add<Image>(gameObject) }), ("cullCanvasGroup", gameObject.AddComponent<CanvasGroup>()),
+                ("canvasGroup", gameObject.GetComponent<CanvasGroup>()), ("waveformImageView", gameObject.AddComponent<WaveformImageView>()));
+        }
         return component;
     }
 
     /// <summary>
-    /// Sets serialized fields as a scene does; a field the component does not have is skipped.
+    /// Sets serialized fields as a scene does, skipping those the object lacks.
     /// </summary>
     private static void Set(object target, params (string name, object value)[] fields)
     {
@@ -136,12 +109,7 @@ internal sealed class ViewScene : IDisposable
         {
             for (Type type = target.GetType(); type != null; type = type.BaseType)
             {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    break;
-                }
+                type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.SetValue(target, value);
             }
         }
     }

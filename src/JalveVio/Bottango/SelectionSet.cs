@@ -28,9 +28,12 @@ namespace JalveVio.Bottango
             }
         }
 
+        /// <summary>
+        /// A view without a selectable (a view template) has nothing registered.
+        /// </summary>
         public void DeregisterSelectableView(ISelectable selectable, ISelectableView view)
         {
-            if (views.TryGetValue(selectable, out List<ISelectableView> itemViews))
+            if (selectable != null && views.TryGetValue(selectable, out List<ISelectableView> itemViews))
             {
                 itemViews.Remove(view);
                 if (itemViews.Count == 0)
