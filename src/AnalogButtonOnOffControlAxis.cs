@@ -20,6 +20,16 @@ public class AnalogButtonOnOffControlAxis : AbstractControlAxis
 
     public override IAnimatableDriverTarget GetTarget(IAnimatableDriver driver)
     {
+        OnOffDriverTarget newTarget = GetOnOffTarget(driver);
+        if(onInputCallback!= null && newTarget.on != (cachedPreInputTarget as OnOffDriverTarget).on)
+        {
+            onInputCallback.Invoke();
+        }
+        return newTarget;
+    }
+
+    private OnOffDriverTarget GetOnOffTarget(IAnimatableDriver driver)
+    {
         float val = inputActions[0].ReadValue<float>();
         switch ((configuration as AnalogButtonOnOffControlAxis_SerializedConfiguration).controlType)
         {
@@ -61,14 +71,7 @@ public class AnalogButtonOnOffControlAxis : AbstractControlAxis
                 }
                 return new OnOffDriverTarget(driver, lastOn);
             default:
-                OnOffDriverTarget newTarget = new OnOffDriverTarget(driver, false);
-                // Only the default branch runs the input callback; the hold and toggle branches
-                // return before reaching it.
-                if(onInputCallback!= null && newTarget.on != (cachedPreInputTarget as OnOffDriverTarget).on)
-                {
-                    onInputCallback.Invoke();
-                }
-                return newTarget;
+                return new OnOffDriverTarget(driver, false);
         }
     }
 
