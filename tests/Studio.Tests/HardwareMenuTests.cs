@@ -9,7 +9,6 @@ using BotTangoSerial;
 using Bottango.Scripts.UI;
 using JalveVio.Bottango.UI;
 using JalveVio.Core;
-using JalveVio.Core.CoreAnimation;
 using JalveVio.Core.Events;
 using JalveVio.Core.Transitionable;
 using TMPro;
@@ -17,149 +16,19 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The hardware menu built and wired as a scene is, started by the stand-in, and driven as a user does.
+/// The hardware menu of the studio's scene, started by the stand-in, and driven as a user does.
 /// </summary>
-public class HardwareMenuTests : IDisposable
+public class HardwareMenuTests : StudioScene
 {
-    readonly GameObject root = new GameObject("Canvas");
-    readonly SerialCommsManager serial;
-    readonly HardwareMenu menu;
-    readonly HardwareMenuDriverDetails details;
-    readonly HardwareMenuPortsList portsList;
-    readonly GenericModal modal;
-    readonly GameObject[] groups;
-    readonly Transform cellParent;
+    static SerialCommsManager serial => SerialCommsManager.Instance;
 
     public HardwareMenuTests()
     {
-        new EventsManager();
-        new StudioUndo();
-        serial = new GameObject("Serial").AddComponent<SerialCommsManager>();
-        root.SetActive(false);
-
-        modal = Add<GenericModal>(null);
-        Transform m = modal.transform;
-        Wire(modal, "modalRoot", Node("Root", m), "titleText", Text(m), "bodyText", Text(m), "buttonOne", Node("One", m),
-            "buttonOneText", Text(m), "closeButton", Node("Close", m));
-
-        menu = Add<HardwareMenu>(null);
-        Transform h = menu.transform;
-        groups = new[] { Node("Status", h), Node("Configure", h), Node("Log", h) };
-        Transform configure = groups[1].transform;
-        HardwareStatusMenu statusMenu = Add<HardwareStatusMenu>(groups[0].transform);
-        Wire(statusMenu, "lineTemplate", Template<TextMeshProUGUI>(statusMenu.transform), "lineParent", statusMenu.transform);
-
-        HardwareMenuDriversList driversList = Add<HardwareMenuDriversList>(configure);
-        HardwareMenuDriverCell cell = Template<HardwareMenuDriverCell>(driversList.transform);
-        cell.selectedTransition = Transition(cell.transform, "selected");
-        cell.controllerName = Text(cell.transform);
-        cell.controllerStatusIndicator = Add<ControllerStatusIndicator>(cell.transform, "statusTransition", Transition(cell.transform));
-        cellParent = Node("Cells", driversList.transform).transform;
-        Wire(driversList, "cellTemplate", cell, "cellParent", cellParent);
-
-        portsList = Add<HardwareMenuPortsList>(configure);
-        Wire(portsList, "portTemplate", Template<TextMeshProUGUI>(portsList.transform), "portParent", portsList.transform,
-            "indicationPrompt", Node("Prompt", portsList.transform));
-
-        details = Add<HardwareMenuDriverDetails>(configure);
-        Transform d = details.transform;
-        Animation refresh = details.gameObject.AddComponent<Animation>();
-        details.gameObject.AddComponent<AnimationEventRelay>();
-        refresh.clip = new AnimationClip { name = "Refresh" };
-        refresh.clip.AddEvent(new AnimationEvent { functionName = "RelayAnimationEvent", stringParameter = "refresh", time = 0.1f });
-        StudioIntInputField baud = Input<StudioIntInputField>(d), sampleRate = Input<StudioIntInputField>(d), port = Input<StudioIntInputField>(d);
-        TMP_Dropdown connectionType = Add<TMP_Dropdown>(d), communicationType = Add<TMP_Dropdown>(d);
-        JalveVioToggle live = Add<JalveVioToggle>(d, "stateTransition", Transition(null, "on"));
-        Wire(details, "nameInputField", Input<StudioStringInputField>(d), "liveToggle", live, "liveStatusText", Text(d),
-            "driverLiveOnLaunchToggle", Add<JalveVioToggle>(d, "stateTransition", Transition(null)), "communicationTypeDropdown", communicationType,
-            "baudRateInputField", baud, "versionText", Text(d), "versionTextNetwork", Text(d), "connectionTypeDropdown", connectionType,
-            "manualConnectParent", Node("Manual", d), "searchConnectParent", Node("Search", d), "searchDescriptionText", Text(d),
-            "queryInput", Input<StudioStringInputField>(d), "selectPortButtonText", Text(d), "lastPortText", Text(d),
-            "statusIndicator", Add<ControllerStatusIndicator>(d, "statusTransition", Transition(null)), "statusText", Text(d),
-            "refreshAnimation", refresh, "networkedAnimationStrategyDropdown", Add<TMP_Dropdown>(d), "networkPort", port,
-            "sampleRateInputField", sampleRate, "serialOnlyObjects", new[] { baud.gameObject, connectionType.gameObject }.ToList(),
-            "networkOnlyObjects", new[] { sampleRate.gameObject, port.gameObject }.ToList());
-        live.onToggled = details.HandleLiveToggle;
-        connectionType.onValueChanged.AddListener(details.HandleConnectionTypeDropdownChanged);
-        communicationType.onValueChanged.AddListener(details.HandleCommuncationTypeDropdownChanged);
-
-        HardwareLogMenu logMenu = Add<HardwareLogMenu>(groups[2].transform);
-        Wire(logMenu, "logText", Text(logMenu.transform));
-        Wire(menu, "portsList", portsList, "driversList", driversList, "driverDetails", details, "statusMenu", statusMenu,
-            "driverLogMenu", logMenu, "statusGroup", groups[0], "configureGroup", groups[1], "logGroup", groups[2],
-            "statusTab", Tab(), "configureTab", Tab(), "logTab", Tab(), "statusNose", Node("N", h), "configureNose", Node("N", h), "logNose", Node("N", h));
-
         root.SetActive(true);
         StandInHost.RunFrame(0.02f);
     }
 
-    public void Dispose()
-    {
-        UnityEngine.Object.Destroy(root);
-        UnityEngine.Object.Destroy(serial.gameObject);
-    }
-
-    static FieldInfo Field(object target, string name)
-    {
-        FieldInfo field = null;
-        for (Type type = target.GetType(); field == null; type = type.BaseType)
-        {
-            field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        }
-        return field;
-    }
-
-    /// <summary>
-    /// Sets serialized fields as the scene does: name, value, name, value...
-    /// </summary>
-    static void Wire(object target, params object[] pairs)
-    {
-        for (int i = 0; i < pairs.Length; i += 2)
-        {
-            Field(target, (string)pairs[i]).SetValue(target, pairs[i + 1]);
-        }
-    }
-
-    static T Of<T>(object target, string name) => (T)Field(target, name).GetValue(target);
-
-    GameObject Node(string name, Transform parent)
-    {
-        GameObject node = new GameObject(name);
-        node.transform.SetParent(parent ?? root.transform);
-        return node;
-    }
-
-    T Add<T>(Transform parent, params object[] pairs) where T : Component
-    {
-        T component = Node(typeof(T).Name, parent).AddComponent<T>();
-        Wire(component, pairs);
-        return component;
-    }
-
-    TextMeshProUGUI Text(Transform parent) => Add<TextMeshProUGUI>(parent);
-
-    T Template<T>(Transform parent) where T : Component
-    {
-        T template = Add<T>(parent);
-        template.gameObject.SetActive(false);
-        return template;
-    }
-
-    TransitionableObject Transition(Transform parent, params string[] states)
-    {
-        TransitionableObject transition = Add<TransitionableObject>(parent);
-        Wire(transition, "stateObjects", states.Select(state => Node(state, transition.transform)).ToList());
-        return transition;
-    }
-
-    ModeTab Tab() => Add<ModeTab>(menu.transform, "chosenTransition", Transition(null));
-
-    T Input<T>(Transform parent) where T : Component
-    {
-        T field = Add<T>(parent);
-        Wire(field, "inputField", field.gameObject.AddComponent<TMP_InputField>());
-        return field;
-    }
+    static T Of<T>(object target, string name) => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 
     void Type(string field, string text)
     {
