@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using BotTangoSerial;
+using JalveVio.Bottango.Articulation;
 using JalveVio.Bottango.UI;
 using JalveVio.Core.Events;
 using UnityEngine;
@@ -189,32 +190,25 @@ public class SerialTests : IDisposable
     }
 
     [Fact]
-    public void NetworkDriverRegistersAndDrivesEffectorsAgainAfterReconnecting()
+    public void CasterEffectorIsRegisteredAgainWithItsCurrentStateAfterReconnecting()
     {
         int port = FreePort();
-        SerialController driver = manager.GetDefaultController();
-        bool lampOn = true;
-        SerialEffector lamp = driver.AddEventCaster(new OnOffEventCasterHardwareConfiguration("lamp", () => lampOn));
-        lamp.Start();
-        SerialEffector bell = driver.AddEventCaster(new TriggerEventCasterHardwareConfiguration("bell"));
-        bell.Start();
-        NetworkDriver(driver, port);
+        SerialController driver = NetworkDriver(manager.GetDefaultController(), port);
         Assert.Equal(SerialControllerStatus.WaitingForNetworkConnection, Meta(driver).Status);
         Assert.Equal(SerialControllerStatus.CollidedController, Meta(NetworkDriver(manager.CreateController("Rival"), port)).Status);
+        OnOffEventCaster lamp = new PartDepot().CreatePart<OnOffEventCaster>(null, Vector3.one, Quaternion.identity);
+        IAnimatableDriver lampDriver = lamp.GetAnimatableDriver();
 
         Start("dotnet", Path.Combine(AppContext.BaseDirectory, "DriverBoard.dll"), "--port", port.ToString());
         AssertStatus(driver, SerialControllerStatus.Connected);
-        AssertBoardLogs("registered onoff lamp on");
-        AssertBoardLogs("registered trigger bell");
-        lamp.SetOn(false);
-        AssertBoardLogs("lamp off");
-        bell.Fire();
-        AssertBoardLogs("bell fired");
+        AssertBoardLogs("registered onoff " + lamp.userSetIdentifier + " off");
+        lampDriver.ExpressTarget(new OnOffDriverTarget(lampDriver, true));
+        AssertBoardLogs(lamp.userSetIdentifier + " on");
 
-        lampOn = false;
         manager.StopController(driver);
+        Assert.Equal(SerialControllerStatus.PortStillClosing, Meta(driver).Status);
         AssertStatus(driver, SerialControllerStatus.Connected);
-        AssertBoardLogs("registered onoff lamp off");
+        AssertBoardLogs("registered onoff " + lamp.userSetIdentifier + " on");
     }
 
     [Fact]
