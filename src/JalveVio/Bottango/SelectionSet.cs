@@ -28,9 +28,12 @@ namespace JalveVio.Bottango
             }
         }
 
+        /// <summary>
+        /// A view without a selectable (a view template) has nothing registered.
+        /// </summary>
         public void DeregisterSelectableView(ISelectable selectable, ISelectableView view)
         {
-            if (views.TryGetValue(selectable, out List<ISelectableView> itemViews))
+            if (selectable != null && views.TryGetValue(selectable, out List<ISelectableView> itemViews))
             {
                 itemViews.Remove(view);
                 if (itemViews.Count == 0)
@@ -48,6 +51,14 @@ namespace JalveVio.Bottango
         public List<ISelectable> GetSelection()
         {
             return new List<ISelectable>(selected);
+        }
+
+        /// <summary>
+        /// Every selectable that has views registered, with its views.
+        /// </summary>
+        public Dictionary<ISelectable, List<ISelectableView>> GetRegisteredViews()
+        {
+            return new Dictionary<ISelectable, List<ISelectableView>>(views);
         }
 
         public void AddToSelection(ISelectable selectable)
