@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The first object of the studio's scene: it makes the studio's managers before any other
 /// object wakes, the serial drivers with their default driver, and the new empty animation the
-/// studio opens with.
+/// studio opens with. Each frame it runs the animation player.
 /// </summary>
 public class StudioStartup : MonoBehaviour
 {
@@ -24,6 +24,11 @@ public class StudioStartup : MonoBehaviour
         new ControlSchemeManager();
         new AnimationManager().selectedAnimationClip = new BotAnimationClip("New Animation", newAnimationFPS, newAnimationDurationInFrames);
         gameObject.AddComponent<SerialCommsManager>();
+    }
+
+    private void Update()
+    {
+        AnimationManager.Instance.animationPlayer.Update();
     }
 
     private void OnDestroy()

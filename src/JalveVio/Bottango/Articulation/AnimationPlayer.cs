@@ -64,7 +64,7 @@ namespace JalveVio.Bottango.Articulation
         }
 
         /// <summary>
-        /// Called by the studio's frame loop once a frame. Playing, it expresses the clip at the
+        /// Called once a frame by StudioStartup. Playing, it expresses the clip at the
         /// playtime (the recorder then moves the parts it records), and advances by the frame's
         /// time up to the clip's end, or the record area's end when recording, where it stops.
         /// </summary>
