@@ -198,6 +198,16 @@ public class RecordingTests : IDisposable
         };
         List<BotKeyframe> triggerKeys = new SamplesToKeyframesGenerator(triggerSamples, triggerTrack, 0.035f).GenerateKeyframes()[triggerTrack];
         Assert.Equal(new[] { 3, 7 }, triggerKeys.ConvertAll(key => key.Frame));
+
+        PoseBlend blend = PartDepot.Instance.CreatePart<PoseBlend>(null, Vector3.zero, Quaternion.identity);
+        DimensionalAnimationTrack blendTrack = (DimensionalAnimationTrack)blend.CreateNewTrack(clip);
+        List<CurveGenerationSample> blendSamples = new List<CurveGenerationSample>
+        {
+            new CurveGenerationSample(0f, new DimensionalDriverTarget(blend.GetAnimatableDriver(), new List<float> { 0.1f, 0.9f })),
+            new CurveGenerationSample(1f, new DimensionalDriverTarget(blend.GetAnimatableDriver(), new List<float> { 0.3f, 0.5f })),
+        };
+        Dictionary<BotAnimationTrack, List<BotKeyframe>> blendKeys = new SamplesToKeyframesGenerator(blendSamples, blendTrack, 0.035f).GenerateKeyframes();
+        Assert.Equal(new[] { 0.3f, 0.5f }, blendTrack.dimensionTracks.ConvertAll(track => ((MovementKeyframe)blendKeys[track][1]).Movement));
     }
 
     [Fact]
