@@ -143,18 +143,16 @@ public class RecordingTests : IDisposable
     {
         scheme.blendInOut = false;
         scheme.captureBehavior = ControlScheme.CaptureBehavior.Rehersal;
-        BotAnimationTrack track = TrackWith(joint, (0, 0.2f), (96, 0.2f));
-        List<BotKeyframe> keyframes = new List<BotKeyframe>(track.keyframes);
 
         RecordTake(time => 0.7f);
 
-        Assert.Equal(keyframes, track.keyframes);
+        Assert.Null(clip.GetAnimationTrackForAnimatable(joint));
         Assert.Equal(0.7f, JointMovement(), 3);
 
         Trigger(0.3f);
         StandInHost.RunFrame(1f / FPS);
         Assert.Equal(0.3f, JointMovement(), 3);
-        Assert.Equal(keyframes, track.keyframes);
+        Assert.Empty(clip.animationTracks);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 namespace JalveVio.Bottango.Articulation
 {
+    using System.Collections.Generic;
     using UnityEngine;
 
     /// <summary>
@@ -12,6 +13,7 @@ namespace JalveVio.Bottango.Articulation
         private readonly AnimationManager animationManager;
         private ControlScheme recordingControlScheme;
         private AnimationRecorder recorder;
+        private int lastExpressedFrame;
 
         public bool playing { get; private set; }
         public float playtimeInSeconds { get; private set; }
@@ -40,6 +42,7 @@ namespace JalveVio.Bottango.Articulation
         public void Play()
         {
             playtimeInSeconds = (float)animationManager.SelectedFrame / (float)animationManager.selectedAnimationClip.FPS;
+            lastExpressedFrame = animationManager.SelectedFrame - 1;
             if (recordingControlScheme != null)
             {
                 recorder = new AnimationRecorder(Mathf.Max(animationManager.SelectedFrame, RecordAreaStart), recordingControlScheme);
@@ -48,7 +51,7 @@ namespace JalveVio.Bottango.Articulation
         }
 
         /// <summary>
-        /// Stops playback; a take being recorded becomes keyframes.
+        /// Stops playback; a take being recorded becomes keyframes, a rehearsal leaves none.
         /// </summary>
         public void Stop()
         {
@@ -57,7 +60,7 @@ namespace JalveVio.Bottango.Articulation
                 return;
             }
             playing = false;
-            if (recorder != null)
+            if (recorder != null && recordingControlScheme.captureBehavior != ControlScheme.CaptureBehavior.Rehersal)
             {
                 recorder.PlayEnded();
             }
@@ -79,7 +82,15 @@ namespace JalveVio.Bottango.Articulation
                 return;
             }
             BotAnimationClip clip = animationManager.selectedAnimationClip;
-            Jogger.JogParams jogParams = new Jogger.JogParams(clip.GetTargetsForPlaytime(playtimeInSeconds));
+            List<IAnimatableDriverTarget> targets = clip.GetTargetsForPlaytime(playtimeInSeconds).FindAll(target => !(target is TriggerDriverTarget));
+            // Each trigger fires once, on every frame passed since the last update.
+            int frame = Mathf.RoundToInt(playtimeInSeconds * clip.FPS);
+            for (int passedFrame = lastExpressedFrame + 1; passedFrame <= frame; passedFrame++)
+            {
+                targets.AddRange(clip.GetTargetsForPlaytime((float)passedFrame / clip.FPS).FindAll(target => target is TriggerDriverTarget));
+            }
+            lastExpressedFrame = frame;
+            Jogger.JogParams jogParams = new Jogger.JogParams(targets);
             jogParams.instant = true;
             jogParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
             Jogger.SendJog(jogParams);
