@@ -71,18 +71,21 @@ public class StudioScene : IDisposable
         refresh.clip = new AnimationClip { name = "Refresh" };
         refresh.clip.AddEvent(new AnimationEvent { functionName = "RelayAnimationEvent", stringParameter = "refresh", time = 0.1f });
         StudioIntInputField baud = Input<StudioIntInputField>(d), sampleRate = Input<StudioIntInputField>(d), port = Input<StudioIntInputField>(d);
-        TMP_Dropdown connectionType = Add<TMP_Dropdown>(d), communicationType = Add<TMP_Dropdown>(d);
+        TMP_Dropdown connectionType = Add<TMP_Dropdown>(d), communicationType = Add<TMP_Dropdown>(d), strategy = Add<TMP_Dropdown>(d);
         JalveVioToggle live = Add<JalveVioToggle>(d, "stateTransition", Transition(null, "on"));
+        JalveVioToggle liveOnLaunch = Add<JalveVioToggle>(d, "stateTransition", Transition(null));
         Wire(details, "nameInputField", Input<StudioStringInputField>(d), "liveToggle", live, "liveStatusText", Text(d),
-            "driverLiveOnLaunchToggle", Add<JalveVioToggle>(d, "stateTransition", Transition(null)), "communicationTypeDropdown", communicationType,
+            "driverLiveOnLaunchToggle", liveOnLaunch, "communicationTypeDropdown", communicationType,
             "baudRateInputField", baud, "versionText", Text(d), "versionTextNetwork", Text(d), "connectionTypeDropdown", connectionType,
             "manualConnectParent", Node("Manual", d), "searchConnectParent", Node("Search", d), "searchDescriptionText", Text(d),
             "queryInput", Input<StudioStringInputField>(d), "selectPortButtonText", Text(d), "lastPortText", Text(d),
             "statusIndicator", Add<ControllerStatusIndicator>(d, "statusTransition", Transition(null)), "statusText", Text(d),
-            "refreshAnimation", refresh, "networkedAnimationStrategyDropdown", Add<TMP_Dropdown>(d), "networkPort", port,
+            "refreshAnimation", refresh, "networkedAnimationStrategyDropdown", strategy, "networkPort", port,
             "sampleRateInputField", sampleRate, "serialOnlyObjects", new[] { baud.gameObject, connectionType.gameObject }.ToList(),
             "networkOnlyObjects", new[] { sampleRate.gameObject, port.gameObject }.ToList());
         live.onToggled = details.HandleLiveToggle;
+        liveOnLaunch.onToggled = details.HandleDriverLiveOnLaunch;
+        strategy.onValueChanged.AddListener(details.HandleNetworkAnimationStrategyDropdownChanged);
         connectionType.onValueChanged.AddListener(details.HandleConnectionTypeDropdownChanged);
         communicationType.onValueChanged.AddListener(details.HandleCommuncationTypeDropdownChanged);
 

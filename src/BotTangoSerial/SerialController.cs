@@ -19,7 +19,7 @@ namespace BotTangoSerial
     /// </summary>
     public class SerialController
     {
-        public const string RequiredDriverVersion = "0.5.0b";
+        private const string RequiredDriverVersion = "0.5.0b";
         const float HandshakeTimeout = 3f;
 
         internal readonly List<SerialEffector> effectors = new List<SerialEffector>();
@@ -265,7 +265,7 @@ namespace BotTangoSerial
         /// </summary>
         internal void SendCommand(string command)
         {
-            if (metaData.Status == SerialControllerStatus.Connected)
+            if (metaData.Status == SerialControllerStatus.Connected && IsOpen)
             {
                 Write(command);
             }

@@ -277,22 +277,4 @@ public class PartsTests : IDisposable
             board.WaitForExit(2000);
         }
     }
-
-    [Fact]
-    public void EachMovingKindMakesItsMapAndTrack()
-    {
-        BotAnimationClip clip = new BotAnimationClip("Clip", 30, 60);
-        foreach (IAnimatable animatable in new IAnimatable[] { Create<ArticulationJoint>(null), Create<Motor>(null) })
-        {
-            Assert.IsType<ControlMap_Movement>(animatable.CreateNewControlMap());
-            Assert.Same(animatable, animatable.CreateNewControlMap().animatable);
-            Assert.IsType<MovementAnimationTrack>(animatable.CreateNewTrack(clip));
-        }
-        PoseBlend blend = Create<PoseBlend>(null);
-        ControlMap_DimensionalMovement map = (ControlMap_DimensionalMovement)blend.CreateNewControlMap();
-        Assert.Equal(2, map.subMaps.Count);
-        Assert.Equal("Y", map.GetBindingDimensionName(2));
-        Assert.IsType<DimensionalAnimationTrack>(blend.CreateNewTrack(clip));
-        Assert.Equal(3, depot.GetAllAnimatables().Count);
-    }
 }

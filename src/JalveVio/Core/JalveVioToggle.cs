@@ -17,7 +17,7 @@ namespace JalveVio.Core
         /// </summary>
         public Action<bool> onToggled;
 
-        public bool isOn { get; private set; }
+        private bool isOn;
 
         public void SetState(bool isOn, bool animate)
         {

@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1f, 1f, 1f);
 
-        public static Color clear => new Color(0f, 0f, 0f, 0f);
-
         public static Color red => new Color(1f, 0f, 0f);
 
         public static Color green => new Color(0f, 1f, 0f);

@@ -7,7 +7,6 @@ namespace UnityEngine
     public struct Mathf
     {
         public const float Epsilon = float.Epsilon;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
@@ -39,10 +38,5 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
 
         public static int Max(int a, int b) => a > b ? a : b;
-
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-
-        /// <summary>1 for zero and positive values, -1 for negative ones.</summary>
-        public static float Sign(float f) => f >= 0f ? 1f : -1f;
     }
 }

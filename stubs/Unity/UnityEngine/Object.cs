@@ -39,8 +39,6 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         /// <summary>
         /// Clones a GameObject (for a component: its GameObject, returning the clone's matching component) with its
         /// children and components, under parent. Fields pointing into the source hierarchy are pointed at the clone;

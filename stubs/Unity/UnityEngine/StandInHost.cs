@@ -6,13 +6,12 @@ namespace UnityEngine
     /// <summary>Not Unity API: the host's entry point, in place of the engine's player loop.</summary>
     public static class StandInHost
     {
-        /// <summary>Sets Time.deltaTime, advances Time.time, sends Start once to every MonoBehaviour that is enabled and
+        /// <summary>Sets Time.deltaTime, sends Start once to every MonoBehaviour that is enabled and
         /// active in the hierarchy and has not started, then Update to every such MonoBehaviour, in the order they were
         /// attached.</summary>
         public static void RunFrame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             foreach (MonoBehaviour behaviour in GameObject.liveComponents.OfType<MonoBehaviour>().ToList())
             {
                 if (!behaviour.destroyed && !behaviour.dying && behaviour.live && !behaviour.started)

@@ -5,8 +5,5 @@ namespace UnityEngine
     {
         /// <summary>Seconds the current frame covers; the host may also set it directly.</summary>
         public static float deltaTime { get; set; }
-
-        /// <summary>Seconds since the start, advanced by StandInHost.RunFrame.</summary>
-        public static float time { get; internal set; }
     }
 }

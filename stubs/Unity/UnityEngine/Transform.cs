@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
 
-        public int childCount => children.Count;
-
         public Vector3 localPosition { get; set; }
 
         public Vector3 position
@@ -21,8 +19,6 @@ namespace UnityEngine
             get => parentTransform is null ? localPosition : parentTransform.position + localPosition;
             set => localPosition = parentTransform is null ? value : value - parentTransform.position;
         }
-
-        public Vector3 localScale { get; set; } = Vector3.one;
 
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
@@ -40,8 +36,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex() => parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (!(parentTransform is null))
@@ -50,8 +44,6 @@ namespace UnityEngine
                 parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
             }
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         /// <summary>Moves under parent without sending any message.</summary>
         internal void Attach(Transform parent, bool worldPositionStays)

@@ -1,8 +1,8 @@
 namespace JalveVio.Bottango.Articulation
 {
     /// <summary>
-    /// Audio keyframes of a BotAudioEffector, each starting its clip. Audio is played by the
-    /// effector, not expressed through driver targets, so the track asks nothing of its driver.
+    /// Audio keyframes of a BotAudioEffector, each starting its clip. Audio is not expressed
+    /// through driver targets, so the track asks nothing of its driver.
     /// </summary>
     public class AudioAnimationTrack : BotAnimationTrack
     {

@@ -4,8 +4,8 @@ namespace JalveVio.Bottango.Articulation
     using UnityEngine;
 
     /// <summary>
-    /// Plays an audio clip from the keyframes of its audio track; it has an error when its clip
-    /// could not be loaded. Audio is neither moved nor switched, so as its own driver it has no
+    /// Holds the audio clip that the keyframes of its audio track start; it has an error when its
+    /// clip could not be loaded. Audio is neither moved nor switched, so as its own driver it has no
     /// targets, speeds, curves, hardware or related animatables, and it takes no live input.
     /// </summary>
     public class BotAudioEffector : IAnimatable, IAnimatableDriver

@@ -64,7 +64,10 @@ namespace JalveVio.Bottango.UI
             if (baseEvent is UIEvent_AnimationTrackCreated trackCreated)
             {
                 keyframesViews.ForEach(keyframesView => keyframesView.HandleTrackAdded(trackCreated.animationTrack));
-                masterKeyframesView.AddTrack(trackCreated.animationTrack);
+                if (trackCreated.animationTrack.parentClip == AnimationManager.Instance.selectedAnimationClip)
+                {
+                    masterKeyframesView.AddTrack(trackCreated.animationTrack);
+                }
             }
             else if (baseEvent is UIEvent_AnimationTracksRemoved tracksRemoved)
             {
