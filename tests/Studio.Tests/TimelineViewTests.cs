@@ -166,6 +166,9 @@ public class TimelineViewTests : IDisposable
 
         scene.tracks.RemoveTracks(new List<BotAnimationTrack> { b });
         Assert.Equal(new List<float> { 0f, 200f }, Markers());
+        StudioUndo.Instance.Undo();
+        Assert.Equal(new List<float> { 0f, 200f, 500f }, Markers());
+        StudioUndo.Instance.Redo();
         scene.box.OnBeginDrag(Pointer(-5f, -5f));
         scene.box.OnDrag(Pointer(150f, 5f));
         Assert.Equal(new List<ISelectable> { a0 }, Selection.GetSelection());
