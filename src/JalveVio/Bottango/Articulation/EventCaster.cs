@@ -25,7 +25,16 @@ namespace JalveVio.Bottango.Articulation
         [JsonIgnore]
         public SerialController serialController
         {
-            get { return chosenController ?? (SerialCommsManager.Instance == null ? null : SerialCommsManager.Instance.GetDefaultController()); }
+            get
+            {
+                SerialCommsManager manager = SerialCommsManager.Instance;
+                if (manager == null)
+                {
+                    return null;
+                }
+                // A deleted controller's casters fall back to the default one, where its effectors went.
+                return chosenController != null && manager.controllerMetaData.ContainsKey(chosenController) ? chosenController : manager.GetDefaultController();
+            }
             set
             {
                 bool registered = serialEffector != null;
