@@ -87,7 +87,14 @@ namespace JalveVio.Bottango.Articulation
             int frame = Mathf.RoundToInt(playtimeInSeconds * clip.FPS);
             for (int passedFrame = lastExpressedFrame + 1; passedFrame <= frame; passedFrame++)
             {
-                targets.AddRange(clip.GetTargetsForPlaytime((float)passedFrame / clip.FPS).FindAll(target => target is TriggerDriverTarget));
+                foreach (BotAnimationTrack track in clip.animationTracks.FindAll(track => track is TriggerAnimationTrack))
+                {
+                    IAnimatableDriverTarget trigger = track.GetTargetForPlaytime((float)passedFrame / clip.FPS);
+                    if (trigger != null)
+                    {
+                        targets.Add(trigger);
+                    }
+                }
             }
             lastExpressedFrame = frame;
             Jogger.JogParams jogParams = new Jogger.JogParams(targets);
