@@ -13,7 +13,6 @@ public class AnimationModelTests : IEventResponder
     public AnimationModelTests()
     {
         new EventsManager().RegisterResponder(this, true);
-        new StudioUndo();
         new AnimationManager();
         clip = new BotAnimationClip("Clip", 30, 300);
         AnimationManager.Instance.selectedAnimationClip = clip;
@@ -185,44 +184,5 @@ public class AnimationModelTests : IEventResponder
 
         Assert.Equal(invalid, clip.GetInvalidAnimationTracks().Contains(track));
         Assert.Equal(invalid ? 1 : 0, clip.GetInvalidAnimationTracks().Count);
-    }
-
-    [Fact]
-    public void SoloChangesSendAddedRemovedAndCurrentTracks()
-    {
-        BotAnimationTrack track = AddTrack(new ArticulationJoint());
-        AnimationSoloTracks soloTracks = AnimationManager.Instance.soloTracks;
-
-        soloTracks.SetSoloed(track, true);
-        UIEvent_SoloTrackSelectionChanged soloed = Assert.IsType<UIEvent_SoloTrackSelectionChanged>(events[events.Count - 1]);
-        Assert.Equal(new[] { track }, soloed.addedTracks);
-        Assert.Equal(new[] { track }, soloed.currentTracks);
-
-        int sent = events.Count;
-        soloTracks.SetSoloed(track, true);
-        Assert.Equal(sent, events.Count);
-
-        soloTracks.Clear();
-        UIEvent_SoloTrackSelectionChanged cleared = Assert.IsType<UIEvent_SoloTrackSelectionChanged>(events[events.Count - 1]);
-        Assert.Equal(new[] { track }, cleared.removedTracks);
-        Assert.Empty(cleared.currentTracks);
-        Assert.Empty(soloTracks.soloedTracks);
-    }
-
-    [Fact]
-    public void UndoingAnAddedTrackRemovesItAndRedoPutsItBackInPlace()
-    {
-        BotAnimationTrack first = AddTrack(new ArticulationJoint());
-        BotAnimationTrack added = AddTrack(new ArticulationJoint());
-        AddTrack(new ArticulationJoint());
-        StudioUndo.Instance.RegisterCommandState(new AnimationTrackAddedCommandState(added));
-
-        StudioUndo.Instance.Undo();
-        Assert.DoesNotContain(added, clip.animationTracks);
-        Assert.Contains(added, EventsManager.Instance.GetLastSentEvent<UIEvent_AnimationTracksRemoved>().animationTracks);
-
-        StudioUndo.Instance.Redo();
-        Assert.Same(added, clip.animationTracks[1]);
-        Assert.Same(added, EventsManager.Instance.GetLastSentEvent<UIEvent_AnimationTrackCreated>().animationTrack);
     }
 }

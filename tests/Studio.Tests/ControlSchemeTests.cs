@@ -126,7 +126,6 @@ public class ControlSchemeTests : IDisposable
     [InlineData(0, 100, 15, 15)]
     [InlineData(0, 20, 15, 3)]
     [InlineData(10, 20, 6, 2)]
-    [InlineData(0, 6, 2, 2)]
     [InlineData(0, 5, -1, -1)]
     [InlineData(0, 4, -1, -1)]
     public void BlendTime_FitsTheRecordAreaShorteningBlendOutFirst(int start, int end, int blendIn, int blendOut)

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using BotTangoSerial;
 using Bottango.Scripts.UI;
+using JalveVio.Bottango.Articulation;
 using JalveVio.Bottango.UI;
 using JalveVio.Core;
 using JalveVio.Core.Events;
@@ -154,6 +155,8 @@ public class HardwareMenuTests : StudioScene
         Assert.Single(serial.GetAllControllers());
 
         menu.CreateController();
+        TriggerEventCaster bell = PartDepot.Instance.CreatePart<TriggerEventCaster>(null, Vector3.one, Quaternion.identity);
+        bell.serialController = serial.GetAllControllers()[1];
         details.HandleDelete();
         Assert.Equal("Delete Driver?", Of<TextMeshProUGUI>(modal, "titleText").text);
         modal.HandleClose();
@@ -162,9 +165,11 @@ public class HardwareMenuTests : StudioScene
         modal.HandleButtonOne();
         Assert.Equal("Default Driver*", CellNames);
         Assert.Equal("Default Driver", NameField);
+        Assert.Same(serial.GetDefaultController(), bell.serialEffector.Controller);
         StudioUndo.Instance.Undo();
         Assert.Equal("Default Driver,New Driver*", CellNames);
         Assert.Equal("New Driver", NameField);
+        Assert.Same(serial.GetAllControllers()[1], bell.serialEffector.Controller);
     }
 
     [Fact]

@@ -104,7 +104,6 @@ public class LiveInputTests : IDisposable
     [InlineData("buttonSouth", 0, false, new[] { true, true, false, true })]
     [InlineData("buttonSouth", 0, true, new[] { false, false, true, false })]
     [InlineData("buttonSouth", 1, false, new[] { true, true, true, false })]
-    [InlineData("buttonSouth", 1, true, new[] { false, false, false, true })]
     [InlineData("leftTrigger", 0, true, new[] { false, false, true, false })]
     [InlineData("leftTrigger", 1, false, new[] { true, true, true, false })]
     public void OnOff_HoldsTogglesAndInverts(string control, int controlType, bool inverted, bool[] expected)

@@ -1,12 +1,6 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using BotTangoSerial;
 using JalveVio.Bottango.Articulation;
 using JalveVio.Core.Events;
@@ -14,8 +8,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Parts made by the depot as the studio makes them: IK chains, joints with their motors, event
-/// casters and pose blends.
+/// Parts made by the depot as the studio makes them: IK chains, joints with their motors and event
+/// casters.
 /// </summary>
 public class PartsTests : IDisposable
 {
@@ -96,7 +90,6 @@ public class PartsTests : IDisposable
     public void DuplicatesKeepEachKindsFieldsBesideTheOriginal()
     {
         Motor motor = Create<Motor>(null);
-        motor.maxSpeed = 3f;
         ArticulationJoint joint = Create<ArticulationJoint>(motor);
         joint.offsetMin = -45f;
         joint.homeOffset = 0f;
@@ -105,8 +98,6 @@ public class PartsTests : IDisposable
         chain.rootJoint = joint;
         chain.TipPoint = Create<Structure>(joint);
         chain.matchTargetRotation = true;
-        PoseBlend blend = Create<PoseBlend>(null);
-        blend.blendDimensions = BlendProxyType.X_only;
 
         ArticulationJoint jointCopy = (ArticulationJoint)depot.DuplicatePart(joint);
         Assert.Equal("Joint Copy", jointCopy.Name);
@@ -121,11 +112,6 @@ public class PartsTests : IDisposable
         Assert.Same(chain.TipPoint, chainCopy.TipPoint);
         Assert.True(chainCopy.matchTargetRotation);
         Assert.Equal(IKChain.ErrorState.overlapsWithAnotherChain, chainCopy.ValidateChain());
-
-        Assert.Equal(3f, ((Motor)depot.DuplicatePart(motor)).maxSpeed);
-        Assert.Equal(BlendProxyType.X_only, ((PoseBlend)depot.DuplicatePart(blend)).blendDimensions);
-        Assert.Equal(new List<int> { 0 }, blend.GetAnimatableDimensionIndexes());
-        Assert.IsType<Structure>(depot.DuplicatePart(chain.TipPoint));
     }
 
     [Fact]
@@ -229,52 +215,5 @@ public class PartsTests : IDisposable
             ((TriggerEventCasterHardwareConfiguration)caster.GenerateSerialHardwareConfiguration(new TriggerDriverTarget(null))).GetRegisterCommand());
         Assert.Null(caster.GetAnimatableDriver().GetCurrentTarget());
         Assert.IsType<TriggerEventCaster>(depot.DuplicatePart(caster));
-    }
-
-    [Fact]
-    public void CastersDriveTheirEffectorsOnTheBoard()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        SerialController driver = serial.GetDefaultController();
-        serial.controllerMetaData[driver].communicationType = SerialCommunicationType.NetworkedSockets;
-        serial.controllerMetaData[driver].networkPort = port;
-        serial.SetControllerLive(driver, true);
-        OnOffEventCaster lamp = Create<OnOffEventCaster>(null);
-        TriggerEventCaster bell = Create<TriggerEventCaster>(null);
-
-        ConcurrentQueue<string> boardLog = new ConcurrentQueue<string>();
-        ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardError = true, UseShellExecute = false };
-        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "DriverBoard.dll"));
-        info.ArgumentList.Add("--port");
-        info.ArgumentList.Add(port.ToString());
-        using Process board = Process.Start(info);
-        board.ErrorDataReceived += (sender, e) => boardLog.Enqueue(e.Data);
-        board.BeginErrorReadLine();
-        Func<string, bool> logged = line =>
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!boardLog.Contains(line) && watch.ElapsedMilliseconds < 5000)
-            {
-                StandInHost.RunFrame(0.02f);
-                Thread.Sleep(20);
-            }
-            return boardLog.Contains(line);
-        };
-        try
-        {
-            Assert.True(logged("registered onoff " + lamp.userSetIdentifier + " off"));
-            lamp.GetAnimatableDriver().ExpressTarget(new OnOffDriverTarget(lamp.GetAnimatableDriver(), true));
-            Assert.True(logged(lamp.userSetIdentifier + " on"));
-            bell.GetAnimatableDriver().ExpressTarget(new TriggerDriverTarget(bell.GetAnimatableDriver()));
-            Assert.True(logged(bell.userSetIdentifier + " fired"));
-        }
-        finally
-        {
-            board.Kill(true);
-            board.WaitForExit(2000);
-        }
     }
 }

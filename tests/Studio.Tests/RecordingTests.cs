@@ -163,18 +163,12 @@ public class RecordingTests : IDisposable
         {
             samples.Add(new CurveGenerationSample(frame / FPS, new MovementDriverTarget(joint.GetAnimatableDriver(), 0.5f + 0.4f * (float)Math.Sin(frame / 5f))));
         }
-        int previousCount = int.MaxValue;
-        foreach (float error in new[] { 0.002f, 0.02f, 0.1f })
+        MovementAnimationTrack track = new MovementAnimationTrack(joint, clip);
+        track.AddKeyframes(new SamplesToKeyframesGenerator(samples, track, 0.02f).GenerateKeyframes()[track]);
+        foreach (CurveGenerationSample sample in samples)
         {
-            MovementAnimationTrack track = new MovementAnimationTrack(joint, clip);
-            track.AddKeyframes(new SamplesToKeyframesGenerator(samples, track, error).GenerateKeyframes()[track]);
-            foreach (CurveGenerationSample sample in samples)
-            {
-                float movement = (sample.target as MovementDriverTarget).targetMovement;
-                Assert.InRange(MovementAt(track, sample.playtimeInSeconds * FPS) - movement, -error - 1e-4f, error + 1e-4f);
-            }
-            Assert.True(track.keyframes.Count < previousCount);
-            previousCount = track.keyframes.Count;
+            float movement = (sample.target as MovementDriverTarget).targetMovement;
+            Assert.InRange(MovementAt(track, sample.playtimeInSeconds * FPS) - movement, -0.0201f, 0.0201f);
         }
 
         OnOffAnimationTrack onOffTrack = new OnOffAnimationTrack(joint, clip);

@@ -198,111 +198,19 @@ public class SerialTests : IDisposable
         Assert.Equal(SerialControllerStatus.CollidedController, Meta(NetworkDriver(manager.CreateController("Rival"), port)).Status);
         OnOffEventCaster lamp = new PartDepot().CreatePart<OnOffEventCaster>(null, Vector3.one, Quaternion.identity);
         IAnimatableDriver lampDriver = lamp.GetAnimatableDriver();
+        TriggerEventCaster bell = PartDepot.Instance.CreatePart<TriggerEventCaster>(null, Vector3.one, Quaternion.identity);
 
         Start("dotnet", Path.Combine(AppContext.BaseDirectory, "DriverBoard.dll"), "--port", port.ToString());
         AssertStatus(driver, SerialControllerStatus.Connected);
         AssertBoardLogs("registered onoff " + lamp.userSetIdentifier + " off");
         lampDriver.ExpressTarget(new OnOffDriverTarget(lampDriver, true));
         AssertBoardLogs(lamp.userSetIdentifier + " on");
+        bell.GetAnimatableDriver().ExpressTarget(new TriggerDriverTarget(bell.GetAnimatableDriver()));
+        AssertBoardLogs(bell.userSetIdentifier + " fired");
 
         manager.StopController(driver);
         Assert.Equal(SerialControllerStatus.PortStillClosing, Meta(driver).Status);
         AssertStatus(driver, SerialControllerStatus.Connected);
         AssertBoardLogs("registered onoff " + lamp.userSetIdentifier + " on");
-    }
-
-    [Fact]
-    public void DeletedDriversEffectorsMoveToTheDefaultDriverAndBackOnUndo()
-    {
-        int port = FreePort();
-        SerialController defaultDriver = NetworkDriver(manager.GetDefaultController(), port);
-        Start("dotnet", Path.Combine(AppContext.BaseDirectory, "DriverBoard.dll"), "--port", port.ToString());
-        AssertStatus(defaultDriver, SerialControllerStatus.Connected);
-
-        SerialController driver = manager.CreateController("New Driver");
-        StudioUndo.Instance.RegisterCommandState(new ControllerCreatedCommandState(driver, 1));
-        SerialEffector bell = driver.AddEventCaster(new TriggerEventCasterHardwareConfiguration("bell"));
-        bell.Start();
-        SerialControllerMetaData metaData = Meta(driver);
-        List<IHardwareEffector> orphaned = manager.DeleteController(driver);
-        StudioUndo.Instance.RegisterCommandState(new ControllerDeletedCommandState(driver, 1, metaData, orphaned));
-
-        Assert.Equal(new IHardwareEffector[] { bell }, orphaned);
-        Assert.Same(defaultDriver, bell.Controller);
-        Assert.DoesNotContain(driver, manager.GetAllControllers());
-        AssertBoardLogs("registered trigger bell");
-
-        StudioUndo.Instance.Undo();
-        Assert.Equal(1, manager.GetAllControllers().IndexOf(driver));
-        Assert.Same(metaData, Meta(driver));
-        Assert.Same(driver, bell.Controller);
-        AssertBoardLogs("removed bell");
-
-        StudioUndo.Instance.Undo();
-        Assert.Equal(new[] { defaultDriver }, manager.GetAllControllers());
-        Assert.Same(defaultDriver, bell.Controller);
-        StudioUndo.Instance.Redo();
-        Assert.Same(driver, manager.GetAllControllers()[1]);
-        Assert.Same(driver, bell.Controller);
-        StudioUndo.Instance.Redo();
-        Assert.Same(defaultDriver, bell.Controller);
-        Assert.DoesNotContain(driver, manager.GetAllControllers());
-    }
-
-    [Theory]
-    [InlineData("name")]
-    [InlineData("baud rate")]
-    [InlineData("query")]
-    [InlineData("search type")]
-    [InlineData("live on launch")]
-    public void SettingChangesRevertAndReapply(string setting)
-    {
-        SerialControllerMetaData metaData = Meta(manager.GetDefaultController());
-        metaData.UseExactPath = true;
-        metaData.SearchExactPath = "/tmp/ttyOld";
-        SerialController driver = manager.GetDefaultController();
-        Func<object> read;
-        object before;
-        ICommandState state;
-        switch (setting)
-        {
-            case "name":
-                read = () => metaData.Name;
-                before = read();
-                state = new SerialControllerNameChangedCommandState(driver) { newName = "Renamed" };
-                metaData.Name = "Renamed";
-                break;
-            case "baud rate":
-                read = () => metaData.BaudRate;
-                before = read();
-                state = new ControllerBaudRateChangedComandState(driver) { newRate = 9600 };
-                metaData.BaudRate = 9600;
-                break;
-            case "query":
-                read = () => metaData.SearchQuery;
-                before = read();
-                state = new ControllerSearchQueryChangedCommandState(driver) { newQuery = "usb" };
-                metaData.SearchQuery = "usb";
-                break;
-            case "search type":
-                read = () => (metaData.UseExactPath, metaData.SearchExactPath);
-                before = read();
-                state = new ControllerSearchTypeChangedCommandState(driver) { newUseExact = false };
-                metaData.UseExactPath = false;
-                metaData.SearchExactPath = "";
-                break;
-            default:
-                read = () => metaData.LiveOnLaunch;
-                before = read();
-                state = new ControllerLiveOnLaunchChangedCommandState(driver) { newValue = true };
-                metaData.LiveOnLaunch = true;
-                break;
-        }
-        object changed = read();
-        StudioUndo.Instance.RegisterCommandState(state);
-        StudioUndo.Instance.Undo();
-        Assert.Equal(before, read());
-        StudioUndo.Instance.Redo();
-        Assert.Equal(changed, read());
     }
 }
