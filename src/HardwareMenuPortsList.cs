@@ -70,6 +70,9 @@ public class HardwareMenuPortsList : MonoBehaviour, IEventResponder
     /// </summary>
     public void HandlePortClick(TextMeshProUGUI portLabel)
     {
-        onPortChosen?.Invoke(portLabel.text);
+        if (onPortChosen != null)
+        {
+            onPortChosen.Invoke(portLabel.text);
+        }
     }
 }

@@ -141,7 +141,10 @@ namespace BotTangoSerial
             }
             catch (Exception e) when (e is SocketException || e is ArgumentException)
             {
-                newListener?.Stop();
+                if (newListener != null)
+                {
+                    newListener.Stop();
+                }
                 metaData.errorString = e.Message;
                 SetStatus(SerialControllerStatus.CantOpenPort);
                 return;
@@ -208,7 +211,10 @@ namespace BotTangoSerial
                         log.RemoveAt(0);
                     }
                     log.Add(line);
-                    OnLog?.Invoke(line);
+                    if (OnLog != null)
+                    {
+                        OnLog.Invoke(line);
+                    }
                     HandleLine(line);
                 }
             }
@@ -316,9 +322,18 @@ namespace BotTangoSerial
             retryTime = SerialCommsManager.RetryInterval;
             closing = Task.Run(() =>
             {
-                port?.Close();
-                oldClient?.Close();
-                oldListener?.Stop();
+                if (port != null)
+                {
+                    port.Close();
+                }
+                if (oldClient != null)
+                {
+                    oldClient.Close();
+                }
+                if (oldListener != null)
+                {
+                    oldListener.Stop();
+                }
             });
         }
     }

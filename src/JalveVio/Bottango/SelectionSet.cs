@@ -145,7 +145,10 @@ namespace JalveVio.Bottango
                 }
             }
 
-            onSelectionChanged?.Invoke(new List<ISelectable>(selected), newlySelected, unselected);
+            if (onSelectionChanged != null)
+            {
+                onSelectionChanged.Invoke(new List<ISelectable>(selected), newlySelected, unselected);
+            }
         }
 
         private List<ISelectableView> GetViews(ISelectable selectable)

@@ -28,7 +28,10 @@ namespace JalveVio.Core
         public void HandleClick()
         {
             SetState(!isOn, true);
-            onToggled?.Invoke(isOn);
+            if (onToggled != null)
+            {
+                onToggled.Invoke(isOn);
+            }
         }
     }
 }

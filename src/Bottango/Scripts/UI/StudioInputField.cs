@@ -103,7 +103,10 @@ namespace Bottango.Scripts.UI
             editing = false;
             editUndoState = null;
             ShowValue();
-            OnFocusEnd?.Invoke();
+            if (OnFocusEnd != null)
+            {
+                OnFocusEnd.Invoke();
+            }
         }
 
         public void HandleEvent(BaseEvent baseEvent)

@@ -37,7 +37,10 @@ namespace JalveVio.Bottango.Articulation
                 motorLink.motor.jointLinks.Remove(motorLink);
             }
             motorLink = motor == null ? null : new MotorLink(motor, this);
-            motor?.jointLinks.Add(motorLink);
+            if (motor != null)
+            {
+                motor.jointLinks.Add(motorLink);
+            }
         }
 
         /// <summary>
@@ -61,7 +64,11 @@ namespace JalveVio.Bottango.Articulation
 
         public IAnimatableDriver GetAnimatableDriver()
         {
-            return animatableDriver ??= new ArticulationJointAnimatableDriver(this);
+            if (animatableDriver == null)
+            {
+                animatableDriver = new ArticulationJointAnimatableDriver(this);
+            }
+            return animatableDriver;
         }
 
         public BotAnimationTrack CreateNewTrack(BotAnimationClip parentClip)
@@ -102,7 +109,7 @@ namespace JalveVio.Bottango.Articulation
             cloneJoint.offsetMin = offsetMin;
             cloneJoint.offsetMax = offsetMax;
             cloneJoint.homeOffset = homeOffset;
-            cloneJoint.LinkMotor(motorLink?.motor);
+            cloneJoint.LinkMotor(motorLink == null ? null : motorLink.motor);
         }
     }
 }

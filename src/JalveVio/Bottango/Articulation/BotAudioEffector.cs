@@ -18,25 +18,79 @@ namespace JalveVio.Bottango.Articulation
             this.audioClip = audioClip;
         }
 
-        public IAnimatableDriver GetAnimatableDriver() => this;
-        public BotAnimationTrack CreateNewTrack(BotAnimationClip parentClip) => new AudioAnimationTrack(this, parentClip);
-        public ILiveControlMap CreateNewControlMap() => null;
-        public IAnimatable GetAnimatable() => this;
+        public IAnimatableDriver GetAnimatableDriver()
+        {
+            return this;
+        }
+
+        public BotAnimationTrack CreateNewTrack(BotAnimationClip parentClip)
+        {
+            return new AudioAnimationTrack(this, parentClip);
+        }
+
+        public ILiveControlMap CreateNewControlMap()
+        {
+            return null;
+        }
+
+        public IAnimatable GetAnimatable()
+        {
+            return this;
+        }
 
         public void ExpressTarget(IAnimatableDriverTarget driverTarget)
         {
             // No target is ever made for audio (AudioAnimationTrack asks none), so none arrives.
         }
 
-        public IAnimatableDriverTarget GetCurrentTarget() => null;
-        public IAnimatableDriverTarget GetMinimumTarget() => null;
-        public IAnimatableDriverTarget GetMaximumTarget() => null;
-        public float? GetMaximumSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget) => null;
-        public float? GetJogSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget) => null;
-        public List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true) => new List<IMovementCurve>();
-        public List<IHardwareEffector> GetHardwareEffectors(bool includeSubAnimatableHardwareEffectors) => new List<IHardwareEffector>();
-        public List<IAnimatable> GetAllSubAnimatables(bool includeSiblings = false) => new List<IAnimatable>();
-        public List<IAnimatable> GetAllSiblingAnimatables() => new List<IAnimatable>();
-        public List<IAnimatableDriverTarget> GetAllSubAnimatableDriverTargetsForThisAnimatableDriverTarget(IAnimatableDriverTarget thisAnimatableDriverTarget, bool includeSiblings) => new List<IAnimatableDriverTarget>();
+        public IAnimatableDriverTarget GetCurrentTarget()
+        {
+            return null;
+        }
+
+        public IAnimatableDriverTarget GetMinimumTarget()
+        {
+            return null;
+        }
+
+        public IAnimatableDriverTarget GetMaximumTarget()
+        {
+            return null;
+        }
+
+        public float? GetMaximumSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget)
+        {
+            return null;
+        }
+
+        public float? GetJogSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget)
+        {
+            return null;
+        }
+
+        public List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true)
+        {
+            return new List<IMovementCurve>();
+        }
+
+        public List<IHardwareEffector> GetHardwareEffectors(bool includeSubAnimatableHardwareEffectors)
+        {
+            return new List<IHardwareEffector>();
+        }
+
+        public List<IAnimatable> GetAllSubAnimatables(bool includeSiblings = false)
+        {
+            return new List<IAnimatable>();
+        }
+
+        public List<IAnimatable> GetAllSiblingAnimatables()
+        {
+            return new List<IAnimatable>();
+        }
+
+        public List<IAnimatableDriverTarget> GetAllSubAnimatableDriverTargetsForThisAnimatableDriverTarget(IAnimatableDriverTarget thisAnimatableDriverTarget, bool includeSiblings)
+        {
+            return new List<IAnimatableDriverTarget>();
+        }
     }
 }

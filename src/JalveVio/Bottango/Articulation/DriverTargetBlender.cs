@@ -23,15 +23,24 @@ namespace JalveVio.Bottango.Articulation
                 {
                     heaviest = targetAndWeight.Key;
                 }
-                List<float> targetMovements = targetAndWeight.Key is MovementDriverTarget movementTarget
-                    ? new List<float>() { movementTarget.targetMovement }
-                    : (targetAndWeight.Key as DimensionalDriverTarget)?.dimensionMovements;
+                List<float> targetMovements = null;
+                if (targetAndWeight.Key is MovementDriverTarget movementTarget)
+                {
+                    targetMovements = new List<float>() { movementTarget.targetMovement };
+                }
+                else if (targetAndWeight.Key is DimensionalDriverTarget dimensionalTarget)
+                {
+                    targetMovements = dimensionalTarget.dimensionMovements;
+                }
                 movements &= targetMovements != null;
                 if (!movements)
                 {
                     continue;
                 }
-                blended ??= new List<float>(new float[targetMovements.Count]);
+                if (blended == null)
+                {
+                    blended = new List<float>(new float[targetMovements.Count]);
+                }
                 for (int i = 0; i < blended.Count; i++)
                 {
                     blended[i] += targetMovements[i] * targetAndWeight.Value;

@@ -55,9 +55,13 @@ namespace JalveVio.Bottango.Articulation
         {
             get
             {
-                return driver ??= this is OnOffEventCaster onOffEventCaster
-                    ? new OnOffEventCasterAnimatableDriver(onOffEventCaster)
-                    : new TriggerEventCasterAnimatableDriver(this);
+                if (driver == null)
+                {
+                    driver = this is OnOffEventCaster onOffEventCaster
+                        ? new OnOffEventCasterAnimatableDriver(onOffEventCaster)
+                        : new TriggerEventCasterAnimatableDriver(this);
+                }
+                return driver;
             }
         }
 

@@ -27,7 +27,11 @@ namespace JalveVio.Bottango.Articulation
 
         public IAnimatableDriver GetAnimatableDriver()
         {
-            return animatableDriver ??= new MotorAnimatableDriver(this);
+            if (animatableDriver == null)
+            {
+                animatableDriver = new MotorAnimatableDriver(this);
+            }
+            return animatableDriver;
         }
 
         public BotAnimationTrack CreateNewTrack(BotAnimationClip parentClip)

@@ -17,12 +17,15 @@ namespace JalveVio.Bottango.Articulation
         public override void ExpressTarget(IAnimatableDriverTarget driverTarget)
         {
             lastExpressedTarget = driverTarget as OnOffDriverTarget;
-            onOffEventCaster.serialEffector?.SetOn(lastExpressedTarget.on);
+            if (onOffEventCaster.serialEffector != null)
+            {
+                onOffEventCaster.serialEffector.SetOn(lastExpressedTarget.on);
+            }
         }
 
         public override IAnimatableDriverTarget GetCurrentTarget()
         {
-            return lastExpressedTarget ?? new OnOffDriverTarget(this, onOffEventCaster.onAtHome);
+            return lastExpressedTarget != null ? lastExpressedTarget : new OnOffDriverTarget(this, onOffEventCaster.onAtHome);
         }
 
         public override IAnimatableDriverTarget GetMinimumTarget()

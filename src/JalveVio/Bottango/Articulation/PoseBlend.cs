@@ -13,7 +13,11 @@ namespace JalveVio.Bottango.Articulation
 
         public IAnimatableDriver GetAnimatableDriver()
         {
-            return animatableDriver ??= new PoseBlendAnimatableDriver(this);
+            if (animatableDriver == null)
+            {
+                animatableDriver = new PoseBlendAnimatableDriver(this);
+            }
+            return animatableDriver;
         }
 
         public BotAnimationTrack CreateNewTrack(BotAnimationClip parentClip)

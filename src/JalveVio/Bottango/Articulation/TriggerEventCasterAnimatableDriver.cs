@@ -12,7 +12,10 @@ namespace JalveVio.Bottango.Articulation
 
         public override void ExpressTarget(IAnimatableDriverTarget driverTarget)
         {
-            eventCaster.serialEffector?.Fire();
+            if (eventCaster.serialEffector != null)
+            {
+                eventCaster.serialEffector.Fire();
+            }
         }
 
         public override IAnimatableDriverTarget GetCurrentTarget()

@@ -52,7 +52,10 @@ namespace JalveVio.Bottango.UI
             // Dismissed first, so the action may show another modal.
             GenericModalData data = shownData;
             HandleClose();
-            data.buttonOneAction?.Run();
+            if (data.buttonOneAction != null)
+            {
+                data.buttonOneAction.Run();
+            }
         }
 
         public void HandleClose()

@@ -49,7 +49,10 @@ namespace JalveVio.Bottango.UI
                 matcher.normalizedPosition = new Vector2(matcher.normalizedPosition.x, leader.normalizedPosition.y);
             }
             MatchersComplete = true;
-            OnAllMatchersComplete?.Invoke();
+            if (OnAllMatchersComplete != null)
+            {
+                OnAllMatchersComplete.Invoke();
+            }
         }
     }
 }
