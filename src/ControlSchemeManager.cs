@@ -4,32 +4,13 @@ using JalveVio.Bottango.Articulation;
 using UnityEngine.InputSystem;
 
 /// <summary>
-/// Holds the project's control schemes and the selected one, and lets their maps follow input
-/// devices as they come and go.
+/// Holds the project's control schemes and lets their maps follow input devices as they come and go.
 /// </summary>
 public class ControlSchemeManager : IDisposable
 {
     public static ControlSchemeManager Instance { get; private set; }
 
     public List<ControlScheme> controlSchemes = new List<ControlScheme>();
-
-    private ControlScheme selected;
-
-    /// <summary>
-    /// Setting it also marks which scheme was selected last, so a saved project reopens with it.
-    /// </summary>
-    public ControlScheme selectedControlScheme
-    {
-        get { return selected; }
-        set
-        {
-            selected = value;
-            foreach (ControlScheme scheme in controlSchemes)
-            {
-                scheme.lastSelected = scheme == value;
-            }
-        }
-    }
 
     public ControlSchemeManager()
     {

@@ -7,15 +7,14 @@ using System.Net.Sockets;
 using System.Threading;
 
 /// <summary>
-/// Arguments: [--port N [--host H]] [--version V] [--no-commands]. With a port it connects to the
-/// studio as a network client (host 127.0.0.1 unless given), otherwise it talks on stdin/stdout.
+/// Arguments: [--port N] [--version V] [--no-commands]. With a port it connects to the studio on
+/// 127.0.0.1 as a network client, otherwise it talks on stdin/stdout.
 /// </summary>
 public static class DriverBoard
 {
     public static int Main(string[] args)
     {
         string version = "0.5.0b";
-        string host = "127.0.0.1";
         int port = 0;
         bool acceptsCommands = true;
         for (int i = 0; i < args.Length; i++)
@@ -23,7 +22,6 @@ public static class DriverBoard
             switch (args[i])
             {
                 case "--version": version = args[++i]; break;
-                case "--host": host = args[++i]; break;
                 case "--port": port = int.Parse(args[++i]); break;
                 case "--no-commands": acceptsCommands = false; break;
                 default: Console.Error.WriteLine("unknown argument " + args[i]); return 2;
@@ -39,7 +37,7 @@ public static class DriverBoard
         // A networked board connects again whenever the studio drops it.
         while (true)
         {
-            using (TcpClient client = Connect(host, port))
+            using (TcpClient client = Connect(port))
             {
                 StreamWriter output = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
                 try
@@ -124,13 +122,13 @@ public static class DriverBoard
     /// <summary>
     /// Tries to reach the studio until it listens, like a board that retries after booting.
     /// </summary>
-    private static TcpClient Connect(string host, int port)
+    private static TcpClient Connect(int port)
     {
         while (true)
         {
             try
             {
-                return new TcpClient(host, port);
+                return new TcpClient("127.0.0.1", port);
             }
             catch (SocketException)
             {

@@ -66,10 +66,10 @@ public class GraphViewTests : IDisposable
         scene.Start();
 
         StudioSelectionManager.Instance.KeyframeSelectionSet.SetSelection(keyframes[index]);
-        Assert.Equal((inShown, outShown), (Handle(keyframes[index], true).gameObject.activeSelf, Handle(keyframes[index], false).gameObject.activeSelf));
+        Assert.Equal((inShown, outShown), (Handle(keyframes[index], true).gameObject.activeInHierarchy, Handle(keyframes[index], false).gameObject.activeInHierarchy));
         keyframes[index].HandleType = HandleType.LinearBoth;
         keyframes[index].animationTrack.KeyframesChanged();
-        Assert.False(Handle(keyframes[index], true).gameObject.activeSelf || Handle(keyframes[index], false).gameObject.activeSelf);
+        Assert.False(Handle(keyframes[index], true).gameObject.activeInHierarchy || Handle(keyframes[index], false).gameObject.activeInHierarchy);
         StudioSelectionManager.Instance.KeyframeSelectionSet.ClearSelection();
         Assert.DoesNotContain(scene.content.gameObject.GetComponentsInChildren<KeyframeHandle>(true), handle => handle.keyframe != null);
     }

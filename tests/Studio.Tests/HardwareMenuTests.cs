@@ -44,7 +44,7 @@ public class HardwareMenuTests : StudioScene
 
     T Widget<T>(string field) where T : Component => Of<Component>(details, field).GetComponent<T>();
 
-    string ShownGroups => string.Join(",", groups.Where(group => group.activeSelf).Select(group => group.name));
+    string ShownGroups => string.Join(",", groups.Where(group => group.activeInHierarchy).Select(group => group.name));
 
     string NameField => Widget<TMP_InputField>("nameInputField").text;
 
@@ -125,8 +125,8 @@ public class HardwareMenuTests : StudioScene
         menu.SetConfigure();
         Widget<JalveVioToggle>("liveToggle").HandleClick();
         Widget<TMP_Dropdown>("connectionTypeDropdown").value = 1;
-        Assert.True(Meta.UseExactPath && Of<GameObject>(details, "manualConnectParent").activeSelf);
-        Assert.False(Of<GameObject>(details, "searchConnectParent").activeSelf);
+        Assert.True(Meta.UseExactPath && Of<GameObject>(details, "manualConnectParent").activeInHierarchy);
+        Assert.False(Of<GameObject>(details, "searchConnectParent").activeInHierarchy);
         Assert.Equal("      Select a port to connect to.", Shown("statusText"));
 
         details.HandleManualSelect();
@@ -139,7 +139,7 @@ public class HardwareMenuTests : StudioScene
 
         StudioUndo.Instance.Undo();
         Assert.False(Meta.UseExactPath);
-        Assert.True(Of<GameObject>(details, "searchConnectParent").activeSelf);
+        Assert.True(Of<GameObject>(details, "searchConnectParent").activeInHierarchy);
         Assert.Equal(0, Widget<TMP_Dropdown>("connectionTypeDropdown").value);
     }
 
@@ -150,7 +150,7 @@ public class HardwareMenuTests : StudioScene
         details.HandleDelete();
         Assert.Equal("Only Driver", Of<TextMeshProUGUI>(modal, "titleText").text);
         modal.HandleButtonOne();
-        Assert.False(Of<GameObject>(modal, "modalRoot").activeSelf);
+        Assert.False(Of<GameObject>(modal, "modalRoot").activeInHierarchy);
         Assert.Single(serial.GetAllControllers());
 
         menu.CreateController();
@@ -172,7 +172,7 @@ public class HardwareMenuTests : StudioScene
     {
         menu.SetConfigure();
         Widget<TMP_Dropdown>("communicationTypeDropdown").value = 1;
-        Assert.True(Widget<Transform>("networkPort").gameObject.activeSelf);
+        Assert.True(Widget<Transform>("networkPort").gameObject.activeInHierarchy);
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -190,7 +190,7 @@ public class HardwareMenuTests : StudioScene
         }
         Assert.Equal("connected", State(Of<object>(details, "statusIndicator"), "statusTransition"));
         menu.SetLog();
-        Assert.Equal("handshake 0.5.0b commands\nhello", groups[2].GetComponentInChildren<TextMeshProUGUI>().text);
+        Assert.Equal("handshake 0.5.0b commands\nhello", groups[2].GetComponentsInChildren<TextMeshProUGUI>()[0].text);
     }
 
     [Fact]
@@ -202,15 +202,15 @@ public class HardwareMenuTests : StudioScene
         node.AddComponent<ActivatableBaseMenu>();
         Wire(node.GetComponent<ActivatableBaseMenu>(), "activeTransition", transition);
         node.SetActive(true);
-        GameObject panel = transition.transform.GetChild(0).gameObject;
-        Assert.False(panel.activeSelf);
+        GameObject panel = transition.gameObject.GetComponentsInChildren<Transform>(true)[1].gameObject;
+        Assert.False(panel.activeInHierarchy);
 
         foreach ((Type menuType, bool open) in new[] { (typeof(ActivatableBaseMenu), true), (typeof(HardwareMenu), false),
             (typeof(ActivatableBaseMenu), true), (null, false) })
         {
             EventsManager.Instance.SendEvent(new UIEvent_MenuBecameActive(menuType));
             StandInHost.RunFrame(0.2f);
-            Assert.Equal(open, panel.activeSelf);
+            Assert.Equal(open, panel.activeInHierarchy);
         }
     }
 }

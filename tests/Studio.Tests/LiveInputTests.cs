@@ -22,7 +22,6 @@ public class LiveInputTests : IDisposable
         depot = new PartDepot();
         schemes = new ControlSchemeManager();
         schemes.controlSchemes.Add(new ControlScheme("Live"));
-        schemes.selectedControlScheme = schemes.controlSchemes[0];
         pad = InputSystem.AddDevice<Gamepad>();
         Time.deltaTime = 0.25f;
     }
@@ -35,12 +34,12 @@ public class LiveInputTests : IDisposable
     }
 
     /// <summary>
-    /// Makes the part's map, registers it in the selected scheme and rebinds it to the control.
+    /// Makes the part's map, registers it in the scheme and rebinds it to the control.
     /// </summary>
     private ILiveControlMap MapFor(IAnimatable animatable, string control)
     {
         ILiveControlMap map = animatable.CreateNewControlMap();
-        schemes.selectedControlScheme.RegisterControlMap(map);
+        schemes.controlSchemes[0].RegisterControlMap(map);
         Assert.True(Rebind(done => ((AbstractControlMap)map).Rebind(done), control));
         return map;
     }

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 namespace TMPro
 {
     /// <summary>Setting text to a new value tells onValueChanged. The host plays the user by setting text and invoking
-    /// onSelect, onEndEdit and onDeselect.</summary>
+    /// onEndEdit.</summary>
     public class TMP_InputField : MonoBehaviour
     {
         private string current = "";
@@ -13,12 +13,6 @@ namespace TMPro
         public UnityEvent<string> onValueChanged { get; set; } = new UnityEvent<string>();
 
         public UnityEvent<string> onEndEdit { get; set; } = new UnityEvent<string>();
-
-        public UnityEvent<string> onSelect { get; set; } = new UnityEvent<string>();
-
-        public UnityEvent<string> onDeselect { get; set; } = new UnityEvent<string>();
-
-        public bool interactable { get; set; } = true;
 
         public string text
         {

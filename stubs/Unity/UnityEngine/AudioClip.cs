@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public int frequency { get; private set; }
 
-        public float length => frequency == 0 ? 0f : (float)samples / frequency;
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, frequency = frequency, channels = channels, data = new float[lengthSamples * channels] };

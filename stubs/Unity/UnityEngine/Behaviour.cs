@@ -3,25 +3,5 @@ namespace UnityEngine
 {
     public class Behaviour : Component
     {
-        private bool isEnabled = true;
-
-        public bool enabled
-        {
-            get => isEnabled;
-            set
-            {
-                if (isEnabled == value)
-                {
-                    return;
-                }
-                isEnabled = value;
-                if (!(owner is null))
-                {
-                    owner.Refresh(this);
-                }
-            }
-        }
-
-        internal override bool enabledSelf => isEnabled;
     }
 }

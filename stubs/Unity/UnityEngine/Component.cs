@@ -39,8 +39,5 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-
-        // Only a Behaviour can be switched off.
-        internal virtual bool enabledSelf => true;
     }
 }

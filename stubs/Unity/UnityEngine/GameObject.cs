@@ -47,8 +47,6 @@ namespace UnityEngine
 
         public Transform transform => ownTransform;
 
-        public bool activeSelf => activeSelfState;
-
         public bool activeInHierarchy => !destroyed && activeSelfState && (ownTransform.parent is null || ownTransform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -73,8 +71,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         /// <summary>Components that are a T here and in the descendants, depth first (active ones unless includeInactive).</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -123,7 +119,7 @@ namespace UnityEngine
                 component.awoken = true;
                 Messages.Send(component, "Awake");
             }
-            bool shouldBeLive = activeInHierarchy && component.enabledSelf && !dying && !component.dying && !component.destroyed;
+            bool shouldBeLive = activeInHierarchy && !dying && !component.dying && !component.destroyed;
             if (shouldBeLive != component.live)
             {
                 component.live = shouldBeLive;

@@ -136,9 +136,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object x, Object y) => !(x == y);
 
-        /// <summary>True while the object exists (not null and not destroyed).</summary>
-        public static implicit operator bool(Object exists) => !IsNull(exists);
-
         public override bool Equals(object other) => ReferenceEquals(this, other);
 
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);

@@ -6,9 +6,8 @@ namespace UnityEngine
     /// <summary>Not Unity API: the host's entry point, in place of the engine's player loop.</summary>
     public static class StandInHost
     {
-        /// <summary>Sets Time.deltaTime, sends Start once to every MonoBehaviour that is enabled and
-        /// active in the hierarchy and has not started, then Update to every such MonoBehaviour, in the order they were
-        /// attached.</summary>
+        /// <summary>Sets Time.deltaTime, sends Start once to every MonoBehaviour that is active in the hierarchy and
+        /// has not started, then Update to every such MonoBehaviour, in the order they were attached.</summary>
         public static void RunFrame(float deltaTime)
         {
             Time.deltaTime = deltaTime;

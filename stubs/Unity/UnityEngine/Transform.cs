@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Transform GetChild(int index) => children[index];
-
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         /// <summary>Moves under parent (null: to the root); OnEnable/OnDisable follow the new active state.</summary>

@@ -3,15 +3,6 @@ namespace UnityEngine.EventSystems
 {
     public class PointerEventData
     {
-        public enum InputButton
-        {
-            Left = 0,
-            Right = 1,
-            Middle = 2,
-        }
-
         public Vector2 position { get; set; }
-
-        public InputButton button { get; set; }
     }
 }

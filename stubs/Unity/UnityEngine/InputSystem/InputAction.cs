@@ -14,8 +14,6 @@ namespace UnityEngine.InputSystem
         public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null)
         {
             this.name = name;
-            this.type = type;
-            this.expectedControlType = expectedControlType;
             if (!string.IsNullOrEmpty(binding))
             {
                 bindingList.Add(new InputBinding { path = binding });
@@ -23,10 +21,6 @@ namespace UnityEngine.InputSystem
         }
 
         public string name { get; }
-
-        public InputActionType type { get; }
-
-        public string expectedControlType { get; set; }
 
         public ReadOnlyArray<InputBinding> bindings => new ReadOnlyArray<InputBinding>(bindingList.ToArray());
 

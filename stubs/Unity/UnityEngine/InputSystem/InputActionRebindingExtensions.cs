@@ -41,10 +41,6 @@ namespace UnityEngine.InputSystem
 
             public bool started { get; private set; }
 
-            public bool completed { get; private set; }
-
-            public bool canceled { get; private set; }
-
             public RebindingOperation OnPotentialMatch(Action<RebindingOperation> callback)
             {
                 onPotentialMatch = callback;
@@ -82,7 +78,6 @@ namespace UnityEngine.InputSystem
             {
                 if (listening.Remove(this))
                 {
-                    completed = true;
                     if (selectedControl != null)
                     {
                         action.ApplyBindingOverride(selectedControl.path);
@@ -95,7 +90,6 @@ namespace UnityEngine.InputSystem
             {
                 if (listening.Remove(this))
                 {
-                    canceled = true;
                     onCancel?.Invoke(this);
                 }
             }

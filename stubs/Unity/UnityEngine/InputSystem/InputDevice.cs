@@ -16,8 +16,6 @@ namespace UnityEngine.InputSystem
             device = this;
         }
 
-        public int deviceId { get; internal set; }
-
         public ReadOnlyArray<InputControl> allControls => new ReadOnlyArray<InputControl>(controls.ToArray());
 
         /// <summary>The control at a path below the device, e.g. device["leftTrigger"] or device["leftStick/x"].</summary>

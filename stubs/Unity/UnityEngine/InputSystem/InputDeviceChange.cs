@@ -5,7 +5,5 @@ namespace UnityEngine.InputSystem
     {
         Added,
         Removed,
-        Disconnected,
-        Reconnected,
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.InputSystem
     public static class InputSystem
     {
         private static readonly List<InputDevice> connected = new List<InputDevice>();
-        private static int nextDeviceId = 1;
 
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
 
@@ -25,7 +24,6 @@ namespace UnityEngine.InputSystem
             {
                 device.name = baseName + suffix;
             }
-            device.deviceId = nextDeviceId++;
             connected.Add(device);
             onDeviceChange?.Invoke(device, InputDeviceChange.Added);
             return device;
