@@ -1,4 +1,4 @@
-// Namespaces the first commit imports that hold none of the types it uses.
+// Declares namespaces the studio's scripts import but take no type from, so that those usings compile.
 namespace JalveVio.Bottango.ProjectExtensions { }
 namespace JalveVio.Bottango.Elements { }
 namespace JalveVio.Bottango.SunWukong { }
