@@ -105,6 +105,10 @@ public class RecordingTests : IDisposable
 
         Assert.Empty(clip.animationTracks);
         Assert.Empty(track.keyframes);
+
+        AnimationManager.Instance.SelectedFrame = 64;
+        RecordTake(input);
+        Assert.Empty(clip.animationTracks);
     }
 
     [Fact]
@@ -123,6 +127,23 @@ public class RecordingTests : IDisposable
         Assert.Equal(0.2f, MovementAt(track, 80), 2);
         Assert.Equal(0.2f, MovementAt(track, 90), 3);
         Assert.Equal(96, track.keyframes[track.keyframes.Count - 1].Frame);
+
+        // Stopped, only the part without a track follows its input, then the soloed map's part alone.
+        ArticulationJoint neck = PartDepot.Instance.CreatePart<ArticulationJoint>(null, Vector3.zero, Quaternion.identity);
+        ControlMap_Movement neckMap = (ControlMap_Movement)neck.CreateNewControlMap();
+        scheme.RegisterControlMap(neckMap);
+        neckMap.Rebind(() => { });
+        Trigger(1f);
+        Func<float> neckMovement = () => (neck.GetAnimatableDriver().GetCurrentTarget() as MovementDriverTarget).targetMovement;
+        Trigger(0.6f);
+        StandInHost.RunFrame(1f / FPS);
+        Assert.Equal(0.2f, JointMovement(), 3);
+        Assert.Equal(0.6f, neckMovement(), 3);
+        player.SetRecordingControlScheme(scheme, scheme.GetControlMapForAnimatable(joint));
+        Trigger(0.3f);
+        StandInHost.RunFrame(1f / FPS);
+        Assert.Equal(0.3f, JointMovement(), 3);
+        Assert.Equal(0.6f, neckMovement(), 3);
     }
 
     [Fact]
@@ -136,10 +157,12 @@ public class RecordingTests : IDisposable
 
         Assert.Equal(50, track.GetKeyframeAfterKeyframe(track.GetKeyframeFromFrame(40)).Frame);
         Assert.Equal(0.9f, MovementAt(track, 55), 3);
+        // Playback went on past the record area with the existing motion.
+        Assert.Equal(0.2f, JointMovement(), 3);
     }
 
     [Fact]
-    public void RehearsalAndPractice_MoveThePartButKeyNothing()
+    public void Rehearsal_MovesThePartButKeysNothing()
     {
         scheme.blendInOut = false;
         scheme.captureBehavior = ControlScheme.CaptureBehavior.Rehersal;
@@ -148,11 +171,6 @@ public class RecordingTests : IDisposable
 
         Assert.Null(clip.GetAnimationTrackForAnimatable(joint));
         Assert.Equal(0.7f, JointMovement(), 3);
-
-        Trigger(0.3f);
-        StandInHost.RunFrame(1f / FPS);
-        Assert.Equal(0.3f, JointMovement(), 3);
-        Assert.Empty(clip.animationTracks);
     }
 
     [Fact]

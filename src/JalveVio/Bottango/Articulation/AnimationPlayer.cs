@@ -5,14 +5,17 @@ namespace JalveVio.Bottango.Articulation
 
     /// <summary>
     /// Plays the selected clip; its record area is the selected clip's. While it records with a
-    /// control scheme, the mapped parts follow their input when stopped, and each playback records
-    /// them into the record area.
+    /// control scheme, the parts its recorder names follow their input when stopped (a soloed map's
+    /// part alone, when one is soloed), and each playback that starts before the record area's end
+    /// records them into the record area.
     /// </summary>
     public class AnimationPlayer
     {
         private readonly AnimationManager animationManager;
         private ControlScheme recordingControlScheme;
         private AnimationRecorder recorder;
+        private AnimationRecorder soloRecorder;
+        private AnimationRecorder take;
         private int lastExpressedFrame;
 
         public bool playing { get; private set; }
@@ -27,25 +30,28 @@ namespace JalveVio.Bottango.Articulation
         public int RecordAreaEnd => animationManager.selectedAnimationClip.recordAreaEnd;
 
         /// <summary>
-        /// Records with the scheme from now on; null stops recording.
+        /// Records with the scheme from now on; null stops recording. A soloed map is practised
+        /// alone while stopped.
         /// </summary>
-        public void SetRecordingControlScheme(ControlScheme controlScheme)
+        public void SetRecordingControlScheme(ControlScheme controlScheme, ILiveControlMap soloedMap = null)
         {
             recordingControlScheme = controlScheme;
             recorder = controlScheme == null ? null : new AnimationRecorder(0, controlScheme);
+            soloRecorder = soloedMap == null ? null : new AnimationRecorder(soloedMap, controlScheme);
         }
 
         /// <summary>
         /// Plays from the selected frame. When recording, the take starts there or at the record
-        /// area's start, whichever is later.
+        /// area's start, whichever is later; from the record area's end on, there is no take.
         /// </summary>
         public void Play()
         {
             playtimeInSeconds = (float)animationManager.SelectedFrame / (float)animationManager.selectedAnimationClip.FPS;
             lastExpressedFrame = animationManager.SelectedFrame - 1;
-            if (recordingControlScheme != null)
+            take = null;
+            if (recordingControlScheme != null && animationManager.SelectedFrame < RecordAreaEnd)
             {
-                recorder = new AnimationRecorder(Mathf.Max(animationManager.SelectedFrame, RecordAreaStart), recordingControlScheme);
+                take = new AnimationRecorder(Mathf.Max(animationManager.SelectedFrame, RecordAreaStart), recordingControlScheme);
             }
             playing = true;
         }
@@ -60,24 +66,33 @@ namespace JalveVio.Bottango.Articulation
                 return;
             }
             playing = false;
-            if (recorder != null && recordingControlScheme.captureBehavior != ControlScheme.CaptureBehavior.Rehersal)
+            if (take != null && recordingControlScheme.captureBehavior != ControlScheme.CaptureBehavior.Rehersal)
             {
-                recorder.PlayEnded();
+                take.PlayEnded();
             }
         }
 
         /// <summary>
-        /// Called once a frame by StudioStartup. Playing, it expresses the clip at the
-        /// playtime (the recorder then moves the parts it records), and advances by the frame's
-        /// time up to the clip's end, or the record area's end when recording, where it stops.
+        /// Called once a frame by StudioStartup. Stopped, it jogs the soloed map's part, or else the
+        /// parts that the recorder shows input for before playing. Playing, it expresses the clip at
+        /// the playtime (the take then moves the parts it records), and advances by the frame's
+        /// time up to the clip's end, where it stops.
         /// </summary>
         public void Update()
         {
             if (!playing)
             {
-                if (recorder != null)
+                if (soloRecorder != null)
                 {
-                    recorder.UpdateWhilePracticing();
+                    soloRecorder.UpdateWhilePracticing();
+                }
+                else if (recorder != null)
+                {
+                    List<IAnimatable> showingInput = recorder.GetAllAnimatablesThatShowInputBeforePlaying();
+                    Jogger.JogParams practiceParams = new Jogger.JogParams(recorder.GetAllLiveDriverTargets().FindAll(target => showingInput.Contains(target.GetAnimatableDriver().GetAnimatable())));
+                    practiceParams.instant = true;
+                    practiceParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
+                    Jogger.SendJog(practiceParams);
                 }
                 return;
             }
@@ -101,11 +116,11 @@ namespace JalveVio.Bottango.Articulation
             jogParams.instant = true;
             jogParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
             Jogger.SendJog(jogParams);
-            if (recorder != null)
+            if (take != null)
             {
-                recorder.UpdateWhileAnimating(playtimeInSeconds);
+                take.UpdateWhileAnimating(playtimeInSeconds);
             }
-            float endTimeInSeconds = (float)(recorder != null ? RecordAreaEnd : clip.durationInFrames) / (float)clip.FPS;
+            float endTimeInSeconds = (float)clip.durationInFrames / (float)clip.FPS;
             if (playtimeInSeconds >= endTimeInSeconds)
             {
                 Stop();
