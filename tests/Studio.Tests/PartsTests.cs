@@ -52,11 +52,11 @@ public class PartsTests : IDisposable
     [Fact]
     public void ChainReachesEveryErrorStateAndListsItsJointsAndStructuresFromRootToTip()
     {
-        ArticulationJoint root = Create<ArticulationJoint>(null);
+        ArticulationJoint root = depot.CreatePart<ArticulationJoint>(null, new Vector3(0f, 1f, 0f), Quaternion.AngleAxis(90f, Vector3.up));
         Structure arm = Create<Structure>(root);
         ArticulationJoint elbow = Create<ArticulationJoint>(arm);
         Structure forearm = Create<Structure>(elbow);
-        Structure tip = Create<Structure>(forearm);
+        Structure tip = depot.CreatePart<Structure>(forearm, new Vector3(0f, 1f, 4f), Quaternion.identity);
         IKChain chain = Create<IKChain>(null);
 
         Assert.Equal(IKChain.ErrorState.missingRefs, chain.ValidateChain());
@@ -67,8 +67,8 @@ public class PartsTests : IDisposable
         chain.TipPoint = tip;
         Assert.Equal(new[] { root, elbow }, chain.GetAllJointsFromRootToTip());
         Assert.Equal(new[] { arm, forearm }, chain.GetAllInternalStructuresFromRootToTip());
-        Assert.Equal(new Vector3(0f, 5f, 0f), chain.HomeLocalPosition);
-        Assert.Equal(new Vector3(0f, 5f, 0f), chain.partView.transform.position);
+        Assert.Equal("(4.00, 5.00, 0.00)", chain.HomeLocalPosition.ToString());
+        Assert.Equal(chain.HomeLocalPosition, chain.partView.transform.position);
         Assert.Equal("IK Chain", chain.Name);
         Assert.Same(elbow, Create<Structure>(Create<IKChain>(elbow)).GetParent());
 

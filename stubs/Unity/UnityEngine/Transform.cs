@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Place of a GameObject in the hierarchy; position = parent's position + localPosition.</summary>
+    /// <summary>Place of a GameObject in the hierarchy; position = parent's position + localPosition turned by the parents' rotations.</summary>
     public class Transform : Component
     {
         private Transform parentTransform;
@@ -16,8 +16,14 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentTransform is null ? localPosition : parentTransform.position + localPosition;
-            set => localPosition = parentTransform is null ? value : value - parentTransform.position;
+            get => parentTransform is null ? localPosition : parentTransform.position + parentTransform.WorldRotation() * localPosition;
+            set => localPosition = parentTransform is null ? value : Quaternion.Inverse(parentTransform.WorldRotation()) * (value - parentTransform.position);
+        }
+
+        /// <summary>The rotation in the world: localRotation, then each parent's.</summary>
+        private Quaternion WorldRotation()
+        {
+            return parentTransform is null ? localRotation : parentTransform.WorldRotation() * localRotation;
         }
 
         public Quaternion localRotation { get; set; } = Quaternion.identity;
