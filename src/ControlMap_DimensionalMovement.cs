@@ -10,7 +10,7 @@ using UnityEngine.InputSystem;
 
 /// <summary>
 /// Drives a multi-dimensional animatable with one ControlMap_Movement per dimension, in dimension
-/// order, and wraps them in a single control axis that exists only while every sub map has a
+/// order, and wraps them in a single control axis that exists only while every animated sub map has a
 /// connected device.
 /// </summary>
 public class ControlMap_DimensionalMovement : ILiveControlMap
@@ -31,9 +31,7 @@ public class ControlMap_DimensionalMovement : ILiveControlMap
     {
         get
         {
-            // The loop runs over the animatable's dimension count, not subMaps.Count, so subMaps
-            // must hold at least that many entries or this indexes out of range.
-            for (int i = 0; i < (animatable as IDimensionalAnimatable).GetNumberOfTotalDimensions(); i++)
+            foreach (int i in (animatable as IDimensionalAnimatable).GetAnimatableDimensionIndexes())
             {
                 if (!subMaps[i].DeviceConnected)
                 {
@@ -304,13 +302,6 @@ public class ControlMap_DimensionalMovement : ILiveControlMap
     public void Rebind(Action onComplete, int bindingIndex = 0)
     {
         remapCachedOnComplete = onComplete;
-        if (animatable is PoseBlend && (animatable as PoseBlend).blendDimensions == BlendProxyType.X_only)
-        {
-            // In X_only pose blends, a rebind that starts at binding 0 is shifted by one sub map,
-            // so overall index 0 becomes 2, which is (1,0).
-            bindingIndex += 2; //jump the rebind to the Y axis
-            Debug.LogWarning("todo!");
-        }
         Vector2Int subMapAndBindingIndex = BindingIndexToSubmapAndBindingIndex(bindingIndex);
         subMaps[subMapAndBindingIndex.x].Rebind(OnSubmapRebindingComplete, subMapAndBindingIndex.y);
     }

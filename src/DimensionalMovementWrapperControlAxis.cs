@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The axis of a ControlMap_DimensionalMovement. It has no input of its own: it combines the
-/// movement targets of the map's sub maps, one per dimension, into one target for the dimensional
-/// animatable, and signals input when any dimension leaves the target taken before input.
+/// movement targets of the map's sub maps, one per animated dimension, into one target for the
+/// dimensional animatable, and signals input when any dimension leaves the target taken before input.
 /// </summary>
 public class DimensionalMovementWrapperControlAxis : AbstractControlAxis
 {
@@ -17,10 +17,11 @@ public class DimensionalMovementWrapperControlAxis : AbstractControlAxis
     public override IAnimatableDriverTarget GetTarget(IAnimatableDriver driver)
     {
         ControlMap_DimensionalMovement map = controlMap as ControlMap_DimensionalMovement;
-        List<float> movements = new List<float>();
-        for (int i = 0; i < (map.animatable as IDimensionalAnimatable).GetNumberOfTotalDimensions(); i++)
+        // A dimension the animatable does not animate (Y of an X-only blend) stays where it is.
+        List<float> movements = new List<float>((map.animatable.GetAnimatableDriver().GetCurrentTarget() as DimensionalDriverTarget).dimensionMovements);
+        foreach (int i in (map.animatable as IDimensionalAnimatable).GetAnimatableDimensionIndexes())
         {
-            movements.Add((map.subMaps[i].GetTarget() as MovementDriverTarget).targetMovement);
+            movements[i] = (map.subMaps[i].GetTarget() as MovementDriverTarget).targetMovement;
         }
 
         DimensionalDriverTarget newTarget = new DimensionalDriverTarget(driver, movements);

@@ -193,16 +193,16 @@ public class LiveInputTests : IDisposable
     }
 
     [Fact]
-    public void Dimensional_XOnlyBlendRebindsItsSecondSubMap()
+    public void Dimensional_XOnlyBlendBindsItsOneControlToXAndFollowsIt()
     {
         PoseBlend blend = depot.CreatePart<PoseBlend>(null, Vector3.zero, Quaternion.identity);
         blend.blendDimensions = BlendProxyType.X_only;
         ControlMap_DimensionalMovement map = (ControlMap_DimensionalMovement)blend.CreateNewControlMap();
 
         Assert.True(Rebind(done => map.Rebind(done, 0), "rightStick/x"));
+        Set("rightStick/x", 1f);
 
-        Assert.False(map.subMaps[0].BindingConnected(0));
-        Assert.True(map.subMaps[1].BindingConnected(0));
+        Assert.Equal(new List<float> { 1f, 0f }, ((DimensionalDriverTarget)map.GetTarget()).dimensionMovements);
     }
 
     [Fact]
