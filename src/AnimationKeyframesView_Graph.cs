@@ -104,6 +104,7 @@ public class AnimationKeyframesView_Graph : AnimationKeyframesView, IPointerClic
     protected override void UpdateKeyframePositions(Dictionary<BotAnimationTrack, List<BotKeyframe>> keyframes)
     {
         List<BotAnimationTrack> drawnTracks = GetTracksToDraw();
+        List<BotAnimationTrack> invalidTracks = keyframes.Count > 0 ? AnimationManager.Instance.selectedAnimationClip.GetInvalidAnimationTracks() : null;
         foreach (BotAnimationTrack track in new List<BotAnimationTrack>(trackLines.Keys))
         {
             if (!drawnTracks.Contains(track))
@@ -122,6 +123,7 @@ public class AnimationKeyframesView_Graph : AnimationKeyframesView, IPointerClic
                     Vector2 position = GetPosition(keyframe);
                     (keyframeView.transform as RectTransform).anchoredPosition = position;
                     keyframeView.UpdatePosition(position);
+                    keyframeView.UpdateValid(invalidTracks);
                 }
             }
             if (trackKeyframes.Key is MovementAnimationTrack && drawnTracks.Contains(trackKeyframes.Key))

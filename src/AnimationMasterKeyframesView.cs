@@ -381,6 +381,7 @@ public class AnimationMasterKeyframesView : MonoBehaviour, IEventResponder
 
         framesToKeyframeView.Remove(frame);
         framesToKeyframeView.Add(frame, newInstance.GetComponent<AnimationMasterKeyframeView>());
+        framesToKeyframeView[frame].Configure();
         RectTransform rectTransform = newInstance.transform as RectTransform;
         rectTransform.anchoredPosition = new Vector2(timeStampView.GetRectTransformPositionFromFrame(frame), rectTransform.anchoredPosition.y);
 

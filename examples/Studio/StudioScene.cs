@@ -25,7 +25,8 @@ public class StudioScene : IDisposable
     public readonly Transform cellParent;
     public readonly HardwareMenuPortsList portsList;
     public readonly HardwareMenuDriverDetails details;
-    public readonly Sprite selected = new Sprite(), unselected = new Sprite(), offSelected = new Sprite();
+    public readonly Sprite selected = new Sprite(), unselected = new Sprite(), offSelected = new Sprite(), offUnselected = new Sprite();
+    public readonly Sprite errorable = new Sprite(), solid = new Sprite();
     public readonly RectTransform content, maskAnchor;
     public readonly TimeStampView time;
     public readonly AnimationTracksView tracks;
@@ -118,7 +119,8 @@ public class StudioScene : IDisposable
             "handleTemplate", Template<KeyframeHandle>(content), "keyframeViewTemplate", Template<AnimationKeyframeView>(content),
             "keyframeViewTemplateTrigger", Template<AnimationKeyframeView>(content), "keyframeViewTemplateOnOff", Template<AnimationKeyframeViewOnOff>(content),
             "keyframeViewTemplateAudio", Template<AnimationKeyframeViewAudio>(content), "keyframeTemplate", Template<AnimationMasterKeyframeView>(t).gameObject,
-            "selectedSprite", selected, "unselectedSprite", unselected, "offSelectedSprite", offSelected, "validColor", Color.white, "invalidColor", Color.black,
+            "selectedSprite", selected, "unselectedSprite", unselected, "offSelectedSprite", offSelected, "offUnselectedSprite", offUnselected,
+            "errorableSprite", errorable, "solidSprite", solid, "validColor", Color.white, "invalidColor", Color.black,
             "startSizeY", 20f, "expandedSizeY", 60f,
         };
         foreach (MonoBehaviour behaviour in t.gameObject.GetComponentsInChildren<MonoBehaviour>(true))

@@ -41,7 +41,7 @@ public class GraphViewTests : IDisposable
         Near(new Vector2(155f - 100f / 3f, 220f - 200f / 3f), points[2]);
 
         // The motor's full move takes 0.5 s, 50 px: the slope may reach 200 px over 50.
-        Assert.True(Lines()[0].invalidIfGreaterThanSlope);
+        Assert.Equal((true, scene.errorable), (Lines()[0].invalidIfGreaterThanSlope, Lines()[0].sprite));
         Assert.Equal(4f, Lines()[0].maxValidSlope);
         scene.time.SetZoom(2f);
         Assert.Equal(2f, Lines()[0].maxValidSlope);
@@ -49,7 +49,7 @@ public class GraphViewTests : IDisposable
         track.RemoveKeyframes(new List<BotKeyframe> { k2 });
         Assert.Equal(new[] { 4 }, Lines().Select(line => line.Points.Length));
         AnimationManager.Instance.soloTracks.SetSoloed(scene.Track(scene.Part<ArticulationJoint>(), new MovementKeyframe(0, 0f)), true);
-        Assert.False(Assert.Single(Lines()).invalidIfGreaterThanSlope);
+        Assert.Equal((false, scene.solid), (Assert.Single(Lines()).invalidIfGreaterThanSlope, Lines()[0].sprite));
     }
 
     [Theory]

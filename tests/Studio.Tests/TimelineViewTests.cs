@@ -40,7 +40,7 @@ public class TimelineViewTests : IDisposable
         MovementKeyframe added = new MovementKeyframe(12, 0f);
         a.AddKeyframes(new List<BotKeyframe> { added });
         Assert.Equal(new Vector2(175f, 20f), At(added));
-        Assert.Equal(Color.black, scene.View(added).GetComponent<Image>().color);
+        Assert.All(new[] { a0, added }, keyframe => Assert.Equal(Color.black, scene.View(keyframe).GetComponent<Image>().color));
         a.RemoveKeyframes(new List<BotKeyframe> { added });
         Assert.Throws<KeyNotFoundException>(() => scene.View(added));
 
@@ -126,6 +126,7 @@ public class TimelineViewTests : IDisposable
         scene.Start();
         new[] { onOffTrack, triggerTrack, audioTrack }.ToList().ForEach(track => AnimationManager.Instance.soloTracks.SetSoloed(track, true));
 
+        Assert.Same(scene.offUnselected, scene.View(off).GetComponent<Image>().sprite);
         Selection.SetSelection(off);
         Assert.Same(scene.unselected, scene.View(on).GetComponent<Image>().sprite);
         Assert.Same(scene.offSelected, scene.View(off).GetComponent<Image>().sprite);
@@ -169,6 +170,9 @@ public class TimelineViewTests : IDisposable
         StudioUndo.Instance.Undo();
         Assert.Equal(new List<float> { 0f, 200f, 500f }, Markers());
         StudioUndo.Instance.Redo();
+        marker = MarkerViews().Single(view => scene.master.GetFrameForView(view) == 0);
+        marker.OnBeginDrag(Pointer(0f));
+        marker.OnEndDrag(Pointer(0f));
         scene.box.OnBeginDrag(Pointer(-5f, -5f));
         scene.box.OnDrag(Pointer(150f, 5f));
         Assert.Equal(new List<ISelectable> { a0 }, Selection.GetSelection());
