@@ -325,6 +325,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             UpdateStatusText();
             lastPortText.text = selectedMetaData.LastSuccessfulPort;
             liveToggle.SetState(!selectedMetaData.Disabled, true);
+            liveStatusText.text = selectedMetaData.Disabled ? "OFF" : "ON";
         }
         else if (baseEvent is UIEvent_ControllerSelected uIEvent_ControllerSelected)
         {
@@ -340,23 +341,23 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
         }
         else if (baseEvent is UIEvent_UndoStackChanged UIEvent_UndoStackChanged)
         {
-            // For Revert, and any non-Apply change, the widgets are reloaded from metadata,
+            // On undo (Revert) and redo (Apply) the widgets are reloaded from metadata,
             // because the undo system changed the values behind the UI.
             if (UIEvent_UndoStackChanged.commandState is ControllerLiveOnLaunchChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.Apply)
+                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
             {
                 driverLiveOnLaunchToggle.SetState(selectedMetaData.LiveOnLaunch, true);
             }
 
             if (UIEvent_UndoStackChanged.commandState is ControllerSearchQueryChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.Apply)
+                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
             {
                 searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + 
                     selectedMetaData.SearchQuery + "' in its name.";
             }
 
             if (UIEvent_UndoStackChanged.commandState is ControllerSearchTypeChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.Apply)
+                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
             {
                 manualConnectParent.SetActive(selectedMetaData.UseExactPath);
                 searchConnectParent.SetActive(!selectedMetaData.UseExactPath);

@@ -44,6 +44,7 @@ namespace BotTangoSerial
         private Action<string> writeLine;
         private ConcurrentQueue<string> received;
         private float handshakeTime;
+        private string reportedPort = "", reportedError = "";
 
         public SerialEffector AddEventCaster(OnOffEventCasterHardwareConfiguration configuration)
         {
@@ -91,9 +92,11 @@ namespace BotTangoSerial
 
         internal void SetStatus(SerialControllerStatus status)
         {
-            if (metaData.Status != status)
+            if (metaData.Status != status || reportedPort != metaData.LastOpenedPort || reportedError != metaData.errorString)
             {
                 metaData.Status = status;
+                reportedPort = metaData.LastOpenedPort;
+                reportedError = metaData.errorString;
                 EventsManager.Instance.SendEvent(new UIEvent_ControllerStatusChanged(this));
             }
         }
@@ -107,14 +110,15 @@ namespace BotTangoSerial
                 port = new SerialPort(portName, metaData.BaudRate) { NewLine = "\n", WriteTimeout = 1000 };
                 port.Open();
             }
-            catch (UnauthorizedAccessException)
+            // Elsewhere than on Windows the cause is the errno: 13 access denied, 16 in use.
+            catch (UnauthorizedAccessException e) when (e.InnerException == null || e.InnerException.HResult == 13 || e.InnerException.HResult == 16)
             {
                 SetStatus(SerialControllerStatus.PortIsBusy);
                 return;
             }
-            catch (Exception e) when (e is IOException || e is ArgumentException || e is InvalidOperationException)
+            catch (Exception e) when (e is IOException || e is ArgumentException || e is InvalidOperationException || e is UnauthorizedAccessException)
             {
-                metaData.errorString = e.Message;
+                metaData.errorString = e is UnauthorizedAccessException ? e.InnerException.Message : e.Message;
                 SetStatus(SerialControllerStatus.CantOpenPort);
                 return;
             }

@@ -108,7 +108,13 @@ public class HardwareMenuTests : StudioScene
     public void StatusTextAndIndicatorFollowTheDriversStatus(bool live, string indicator, string text)
     {
         menu.SetConfigure();
+        Widget<JalveVioToggle>("driverLiveOnLaunchToggle").HandleClick();
         Type("queryInput", "zzz");
+        StudioUndo.Instance.Undo();
+        StudioUndo.Instance.Undo();
+        StudioUndo.Instance.Redo();
+        StudioUndo.Instance.Redo();
+        Assert.Equal(("on", true), (State(Widget<JalveVioToggle>("driverLiveOnLaunchToggle"), "stateTransition"), Shown("searchDescriptionText").Contains("'zzz'")));
         if (live)
         {
             Widget<JalveVioToggle>("liveToggle").HandleClick();
@@ -116,6 +122,8 @@ public class HardwareMenuTests : StudioScene
         Assert.StartsWith(text, Shown("statusText"));
         Assert.Equal(live ? "ON" : "OFF", Shown("liveStatusText"));
         Assert.Equal(indicator, State(Of<object>(details, "statusIndicator"), "statusTransition"));
+        serial.SetControllerLive(serial.GetDefaultController(), !live);
+        Assert.Equal(live ? "OFF" : "ON", Shown("liveStatusText"));
     }
 
     [Fact]
@@ -141,6 +149,8 @@ public class HardwareMenuTests : StudioScene
         Assert.False(Meta.UseExactPath);
         Assert.True(Of<GameObject>(details, "searchConnectParent").activeSelf);
         Assert.Equal(0, Widget<TMP_Dropdown>("connectionTypeDropdown").value);
+        StudioUndo.Instance.Redo();
+        Assert.True(Of<GameObject>(details, "manualConnectParent").activeInHierarchy);
     }
 
     [Fact]
@@ -177,8 +187,13 @@ public class HardwareMenuTests : StudioScene
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        Type("networkPort", port.ToString());
+        Type("networkPort", "70000");
         Widget<JalveVioToggle>("liveToggle").HandleClick();
+        Type("networkPort", "70001");
+        StandInHost.RunFrame(2f);
+        Assert.StartsWith("      Unable to open port 70001", Shown("statusText"));
+        Type("networkPort", port.ToString());
+        StandInHost.RunFrame(2f);
         Assert.StartsWith("      Port" + port + " was opened", Shown("statusText"));
 
         using TcpClient board = new TcpClient("127.0.0.1", port);

@@ -125,6 +125,7 @@ public class SerialTests : IDisposable
     [InlineData(false, "StudioTestA", SerialControllerStatus.CollidedQuery)]
     [InlineData(true, "", SerialControllerStatus.BadExactPort)]
     [InlineData(true, "/tmp/no-such-port", SerialControllerStatus.NoPort)]
+    [InlineData(true, "/tmp/ttyStudioTestB", SerialControllerStatus.CantOpenPort)]
     public void PortSearchGivesItsStatus(bool useExactPath, string query, SerialControllerStatus status)
     {
         manager.virtualPorts.AddRange(new[] { "/tmp/ttyStudioTestA", "/tmp/ttyStudioTestB" });
