@@ -341,23 +341,20 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
         }
         else if (baseEvent is UIEvent_UndoStackChanged UIEvent_UndoStackChanged)
         {
-            // On undo (Revert) and redo (Apply) the widgets are reloaded from metadata,
-            // because the undo system changed the values behind the UI.
-            if (UIEvent_UndoStackChanged.commandState is ControllerLiveOnLaunchChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
+            // On every change, undo (Revert) and redo (Apply) included, the widgets are reloaded from
+            // metadata, because the undo system changed the values behind the UI.
+            if (UIEvent_UndoStackChanged.commandState is ControllerLiveOnLaunchChangedCommandState)
             {
                 driverLiveOnLaunchToggle.SetState(selectedMetaData.LiveOnLaunch, true);
             }
 
-            if (UIEvent_UndoStackChanged.commandState is ControllerSearchQueryChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
+            if (UIEvent_UndoStackChanged.commandState is ControllerSearchQueryChangedCommandState)
             {
                 searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + 
                     selectedMetaData.SearchQuery + "' in its name.";
             }
 
-            if (UIEvent_UndoStackChanged.commandState is ControllerSearchTypeChangedCommandState &&
-                UIEvent_UndoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
+            if (UIEvent_UndoStackChanged.commandState is ControllerSearchTypeChangedCommandState)
             {
                 manualConnectParent.SetActive(selectedMetaData.UseExactPath);
                 searchConnectParent.SetActive(!selectedMetaData.UseExactPath);
