@@ -89,10 +89,7 @@ namespace JalveVio.Bottango.Articulation
                 else if (recorder != null)
                 {
                     List<IAnimatable> showingInput = recorder.GetAllAnimatablesThatShowInputBeforePlaying();
-                    Jogger.JogParams practiceParams = new Jogger.JogParams(recorder.GetAllLiveDriverTargets().FindAll(target => showingInput.Contains(target.GetAnimatableDriver().GetAnimatable())));
-                    practiceParams.instant = true;
-                    practiceParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
-                    Jogger.SendJog(practiceParams);
+                    SendInstantJog(recorder.GetAllLiveDriverTargets().FindAll(target => showingInput.Contains(target.GetAnimatableDriver().GetAnimatable())));
                 }
                 return;
             }
@@ -112,10 +109,7 @@ namespace JalveVio.Bottango.Articulation
                 }
             }
             lastExpressedFrame = frame;
-            Jogger.JogParams jogParams = new Jogger.JogParams(targets);
-            jogParams.instant = true;
-            jogParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
-            Jogger.SendJog(jogParams);
+            SendInstantJog(targets);
             if (take != null)
             {
                 take.UpdateWhileAnimating(playtimeInSeconds);
@@ -127,6 +121,14 @@ namespace JalveVio.Bottango.Articulation
                 return;
             }
             playtimeInSeconds = Mathf.Min(playtimeInSeconds + Time.deltaTime, endTimeInSeconds);
+        }
+
+        private static void SendInstantJog(List<IAnimatableDriverTarget> targets)
+        {
+            Jogger.JogParams jogParams = new Jogger.JogParams(targets);
+            jogParams.instant = true;
+            jogParams.mergeType = MovementManager.MergeType.MergeNewCurvesIntoExistingSequence;
+            Jogger.SendJog(jogParams);
         }
     }
 }
