@@ -206,6 +206,7 @@ public abstract class AbstractControlMap : ILiveControlMap
             // map.
             controlAxisSerializedConfiguration = controlAxis.GetSerializedConfiguration();
             controlAxis.Dispose();
+            controlAxis = null;
         }
     }
 
@@ -290,7 +291,7 @@ public abstract class AbstractControlMap : ILiveControlMap
             string givenString = inputActions[bindingIndex].controls[0].path;
             // Strips characters outside the allowed set, removes leading slashes, then keeps only
             // the first path segment as the device name.
-            string noSpecialCharaters = new Regex("[^a-zA-Z0-9 -/]").Replace(givenString, "");
+            string noSpecialCharaters = new Regex("[^a-zA-Z0-9 \\-/]").Replace(givenString, "");
             while (noSpecialCharaters.Length > 0 && (noSpecialCharaters[0] == '/' || noSpecialCharaters[0] == '\\'))
             {
                 noSpecialCharaters = noSpecialCharaters.Remove(0, 1);
@@ -308,8 +309,8 @@ public abstract class AbstractControlMap : ILiveControlMap
             return inputActions[bindingIndex].controls[0].displayName + " [" + noSpecialCharaters + "]";
 
         }
-        // Disconnected slots fall back to the saved binding path; bindings[0] must exist here.
-        return InputControlPath.ToHumanReadableString(inputActions[bindingIndex].bindings[0].effectivePath);
+        // Disconnected slots fall back to the saved binding path, which is empty for an unbound slot.
+        return InputControlPath.ToHumanReadableString(bindings[bindingIndex]);
     }
 
     public void HandleDeviceStateChanged()
@@ -341,6 +342,10 @@ public abstract class AbstractControlMap : ILiveControlMap
                 {
                     action.Enable();
                 }
+            }
+            for (int i = 0; i < inputActions.Count; i++)
+            {
+                cachedConnectedStates[i] = BindingConnected(i);
             }
         }
         else

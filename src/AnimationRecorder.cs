@@ -48,8 +48,7 @@ using JalveVio.Bottango.Articulation;
                 //create our new samples entries
                 foreach (IAnimatable animatable in GetRecordingAnimatables())
                 {
-                    // Sample lists are created up front, so later indexing by a recording
-                    // animatable cannot miss a key.
+                    // Sample lists are created up front; only these animatables are recorded.
                     samples.Add(animatable, new List<CurveGenerationSample>());
                 }
             
@@ -63,12 +62,12 @@ using JalveVio.Bottango.Articulation;
                         map.BeginSignalOnInput(OnMapInputOccured);
                     }
                 }
-                else if (controlScheme.blendInOut){
+                if (controlScheme.blendInOut){
                     Vector2Int? blendTimes = controlScheme.GetBlendTime();
                     if (blendTimes != null)
                     {
-                        // The outer else already excludes OnFirstInput, so this check always
-                        // passes.
+                        // Start-on-first-input sets blend-in when the input comes; blend-out is set
+                        // here for every capture behavior.
                         if (controlScheme.captureBehavior != ControlScheme.CaptureBehavior.OnFirstInput)
                         {
                             blendIn.x = (float)startFrame / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
@@ -106,6 +105,15 @@ using JalveVio.Bottango.Articulation;
         /// </summary>
         public AnimationRecorder(ILiveControlMap soloedMap, ControlScheme controlScheme) : this(0, controlScheme)
         {
+            if (waitForInput)
+            {
+                // Only the soloed map waits for input, not every map of the scheme.
+                foreach (ILiveControlMap map in GetAllRecordingMaps())
+                {
+                    map.EndSignalOnInput();
+                }
+                soloedMap.BeginSignalOnInput(OnMapInputOccured);
+            }
             this.soloedMap = soloedMap;
         }
 
@@ -451,9 +459,12 @@ using JalveVio.Bottango.Articulation;
                 {
                     foreach (IAnimatableDriverTarget target in targets)
                     {
-                        // This indexing assumes the target's animatable was a key in samples when
-                        // the recorder was constructed.
-                        samples[target.GetAnimatableDriver().GetAnimatable()].Add(new CurveGenerationSample(playtimeInSeconds, target));
+                        // A map whose device connected after the recorder was made has no
+                        // samples list; its part is jogged but not recorded.
+                        if (samples.TryGetValue(target.GetAnimatableDriver().GetAnimatable(), out List<CurveGenerationSample> animatableSamples))
+                        {
+                            animatableSamples.Add(new CurveGenerationSample(playtimeInSeconds, target));
+                        }
                     }
                 }
 

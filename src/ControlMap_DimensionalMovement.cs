@@ -192,6 +192,7 @@ public class ControlMap_DimensionalMovement : ILiveControlMap
             // reconnect can rebuild the axis with the same settings.
             controlAxisSerializedConfiguration = controlAxis.GetSerializedConfiguration();
             controlAxis.Dispose();
+            controlAxis = null;
         }
     }
 

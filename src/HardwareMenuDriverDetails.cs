@@ -81,8 +81,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             () => { return new SerialControllerNameChangedCommandState(selectedController); },
             (x, s) => { (x as SerialControllerNameChangedCommandState).newName = s; }
             );
-        // OnFocusEnd is subscribed again on every Configure call, so each reconfigure adds another
-        // handler after those already attached.
+        // Clear() above dropped the handler of the driver shown before, so only this one runs.
         nameInputField.OnFocusEnd += () =>
         {
             EventsManager.Instance.SendEvent(new UIEvent_ControllerNameChanged(selectedController, selectedMetaData.Name));
@@ -170,6 +169,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             SerialCommsManager.Instance.StopController(selectedController);
         };
 
+        searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + selectedMetaData.SearchQuery + "' in its name.";
         lastPortText.text = selectedMetaData.LastSuccessfulPort;
     }
 

@@ -85,6 +85,7 @@ public class LiveInputTests : IDisposable
         ((AnalogButtonMovementControlAxis_SerializedConfiguration)map.liveControlAxis.GetSerializedConfiguration()).controlType =
             AnalogButtonMovementControlAxis_SerializedConfiguration.ControlType.TwoAnalogButton;
 
+        Assert.Equal("", map.GetBindingDisplayName(1));
         bool completed = false;
         map.Rebind(() => completed = true, 1);
         Set("buttonSouth", 1f);
@@ -178,6 +179,14 @@ public class LiveInputTests : IDisposable
         Set("leftStick/y", -1f);
         Assert.Equal(new List<float> { 1f, 0f }, ((DimensionalDriverTarget)map.GetTarget()).dimensionMovements);
         Assert.Equal(1, signals);
+
+        // Disposed, the map keeps no axis: a device change builds new ones.
+        ILiveControlAxis axis = map.liveControlAxis;
+        ILiveControlAxis subAxis = map.subMaps[0].liveControlAxis;
+        map.Dispose();
+        map.HandleDeviceStateChanged();
+        Assert.NotSame(axis, Assert.IsType<DimensionalMovementWrapperControlAxis>(map.liveControlAxis));
+        Assert.NotSame(subAxis, map.subMaps[0].liveControlAxis);
 
         ControlMap_Movement x = map.subMaps[0];
         ControlMap_Movement y = map.subMaps[1];

@@ -159,6 +159,41 @@ public class RecordingTests : IDisposable
         Assert.Equal(0.9f, MovementAt(track, 55), 3);
         // Playback went on past the record area with the existing motion.
         Assert.Equal(0.2f, JointMovement(), 3);
+
+        // Blending, the take blends back to the existing motion at the record area's end too.
+        StudioUndo.Instance.Undo();
+        scheme.blendInOut = true;
+        clip.recordAreaEnd = 80;
+        RecordTake(time => time < 40f / FPS ? 0f : 0.9f);
+        Assert.Equal(0.2f, MovementAt(track, 80), 2);
+    }
+
+    [Fact]
+    public void Recording_APartWhoseDeviceConnectsDuringTheTakeIsNotRecorded()
+    {
+        scheme.blendInOut = false;
+        ControlSchemeManager.Instance.controlSchemes.Add(scheme);
+        ArticulationJoint neck = PartDepot.Instance.CreatePart<ArticulationJoint>(null, Vector3.zero, Quaternion.identity);
+        ControlMap_Movement neckMap = (ControlMap_Movement)neck.CreateNewControlMap();
+        scheme.RegisterControlMap(neckMap);
+        Gamepad second = InputSystem.AddDevice<Gamepad>();
+        neckMap.Rebind(() => { });
+        InputState.Change(second.leftTrigger, 1f);
+        InputState.Change(second.leftTrigger, 0f);
+        InputSystem.RemoveDevice(second);
+
+        RecordTake(time =>
+        {
+            if (time >= 40f / FPS && !neckMap.DeviceConnected)
+            {
+                second = InputSystem.AddDevice<Gamepad>();
+            }
+            return 0.5f;
+        });
+        InputSystem.RemoveDevice(second);
+
+        Assert.Null(clip.GetAnimationTrackForAnimatable(neck));
+        Assert.Equal(0.5f, MovementAt(clip.GetAnimationTrackForAnimatable(joint), 64), 3);
     }
 
     [Fact]

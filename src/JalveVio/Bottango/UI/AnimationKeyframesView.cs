@@ -306,10 +306,12 @@ namespace JalveVio.Bottango.UI
                         }
                         else if (animationTrack is DimensionalAnimationTrack)
                         {
+                            continue;
                         }
                         else
                         {
                             Debug.LogError("Unsupported animation track type");
+                            continue;
                         }
                     }
                     AnimationKeyframeView keyframeView = Instantiate(templateToUse, keyframeSpawnParent).GetComponent<AnimationKeyframeView>();
