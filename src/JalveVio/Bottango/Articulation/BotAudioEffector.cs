@@ -8,7 +8,7 @@ namespace JalveVio.Bottango.Articulation
     /// clip could not be loaded. Audio is neither moved nor switched, so as its own driver it has no
     /// targets, speeds, curves, hardware or related animatables, and it takes no live input.
     /// </summary>
-    public class BotAudioEffector : IAnimatable, IAnimatableDriver
+    public class BotAudioEffector : LeafAnimatableDriver, IAnimatable
     {
         public AudioClip audioClip { get; private set; }
         public bool hasError => audioClip == null;
@@ -33,64 +33,34 @@ namespace JalveVio.Bottango.Articulation
             return null;
         }
 
-        public IAnimatable GetAnimatable()
+        public override IAnimatable GetAnimatable()
         {
             return this;
         }
 
-        public void ExpressTarget(IAnimatableDriverTarget driverTarget)
+        public override void ExpressTarget(IAnimatableDriverTarget driverTarget)
         {
             // No target is ever made for audio (AudioAnimationTrack asks none), so none arrives.
         }
 
-        public IAnimatableDriverTarget GetCurrentTarget()
+        public override IAnimatableDriverTarget GetCurrentTarget()
         {
             return null;
         }
 
-        public IAnimatableDriverTarget GetMinimumTarget()
+        public override IAnimatableDriverTarget GetMinimumTarget()
         {
             return null;
         }
 
-        public IAnimatableDriverTarget GetMaximumTarget()
+        public override IAnimatableDriverTarget GetMaximumTarget()
         {
             return null;
         }
 
-        public float? GetMaximumSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget)
-        {
-            return null;
-        }
-
-        public float? GetJogSpeedOfMoveInSeconds(IAnimatableDriverTarget startTarget, IAnimatableDriverTarget endTarget)
-        {
-            return null;
-        }
-
-        public List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true)
+        public override List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true)
         {
             return new List<IMovementCurve>();
-        }
-
-        public List<IHardwareEffector> GetHardwareEffectors(bool includeSubAnimatableHardwareEffectors)
-        {
-            return new List<IHardwareEffector>();
-        }
-
-        public List<IAnimatable> GetAllSubAnimatables(bool includeSiblings = false)
-        {
-            return new List<IAnimatable>();
-        }
-
-        public List<IAnimatable> GetAllSiblingAnimatables()
-        {
-            return new List<IAnimatable>();
-        }
-
-        public List<IAnimatableDriverTarget> GetAllSubAnimatableDriverTargetsForThisAnimatableDriverTarget(IAnimatableDriverTarget thisAnimatableDriverTarget, bool includeSiblings)
-        {
-            return new List<IAnimatableDriverTarget>();
         }
     }
 }

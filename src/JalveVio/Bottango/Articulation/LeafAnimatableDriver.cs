@@ -28,7 +28,7 @@ namespace JalveVio.Bottango.Articulation
         /// Only bezier-based curves apply: this driver's own curve, carrying its hardware
         /// effectors.
         /// </summary>
-        public List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true)
+        public virtual List<IMovementCurve> GetAllMovementCurvesForReferenceMovementCurve(IMovementCurve movementCurve, bool includeSiblingsAndSubanimatables = true)
         {
             List<IMovementCurve> returnList = new List<IMovementCurve>();
             if (movementCurve is CurvedDriverMovementCurve curve)
