@@ -40,18 +40,18 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
         }
 
         float startPosiiton = timeStampView.GetRectTransformPositionFromFrame(keyframe.Frame);
-        float endPostion = ((float)keyframe.Frame / (float)keyframe.animationTrack.parentClip.FPS) + length;
+        float endPostion = ((float)keyframe.Frame / keyframe.animationTrack.parentClip.FPS) + length;
         float endScreenPosition = timeStampView.GetRectTransformPositionFromPlaytime(endPostion, true);
 
         BotKeyframe nextKeyframe = keyframe.animationTrack.GetKeyframeAfterKeyframe(keyframe);
 
         int fps = keyframe.animationTrack.parentClip.FPS;
-        float nextPosition = (float)keyframe.Frame / (float)fps + length;
+        float nextPosition = (float)keyframe.Frame / fps + length;
 
         if (nextKeyframe != null)
         {
             // A clip that runs past the next keyframe is cut off at that keyframe.
-            float availableLength = (float)nextKeyframe.Frame / (float)fps - nextPosition;
+            float availableLength = (float)nextKeyframe.Frame / fps - nextPosition;
             if(availableLength < 0)
             {
                 endScreenPosition = timeStampView.GetRectTransformPositionFromFrame(nextKeyframe.Frame);
@@ -60,9 +60,9 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
         else//its the last keyframe
         {
             // The last clip is cut off at the end of the animation clip's duration.
-            if (nextPosition > (float)keyframe.animationTrack.parentClip.durationInFrames / (float)fps)
+            if (nextPosition > (float)keyframe.animationTrack.parentClip.durationInFrames / fps)
             {
-                endScreenPosition = timeStampView.GetRectTransformPositionFromPlaytime((float)keyframe.animationTrack.parentClip.durationInFrames / (float)fps, true);
+                endScreenPosition = timeStampView.GetRectTransformPositionFromPlaytime((float)keyframe.animationTrack.parentClip.durationInFrames / fps, true);
             }
         }
 
@@ -105,7 +105,7 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
             newSizeY = expandedSizeY;
 
             //we want our position to be the top edge of the "collapsed" sprite, and grow downwards, so need an offset here
-            newEvaluatePositionY = targetAnchoredPosition.y - (((float)expandedSizeY - (float)startSizeY) / 2);
+            newEvaluatePositionY = targetAnchoredPosition.y - ((expandedSizeY - startSizeY) / 2);
         }
 
         (transform as RectTransform).sizeDelta = new Vector2((transform as RectTransform).sizeDelta.x, newSizeY);

@@ -70,13 +70,13 @@ using JalveVio.Bottango.Articulation;
                         // here for every capture behavior.
                         if (controlScheme.captureBehavior != ControlScheme.CaptureBehavior.OnFirstInput)
                         {
-                            blendIn.x = (float)startFrame / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
+                            blendIn.x = (float)startFrame / AnimationManager.Instance.selectedAnimationClip.FPS;
                             // Blend lengths of 2 frames or fewer collapse to a zero-width window.
                             // For example, startFrame 60 at 30 fps with a 15-frame blend gives
                             // blendIn 2.0 to 2.5 s.
                             if (blendTimes.GetValueOrDefault().x > 2)
                             {
-                                blendIn.y = blendIn.x + (float)blendTimes.GetValueOrDefault().x / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
+                                blendIn.y = blendIn.x + (float)blendTimes.GetValueOrDefault().x / AnimationManager.Instance.selectedAnimationClip.FPS;
                             }
                             else
                             {
@@ -86,7 +86,7 @@ using JalveVio.Bottango.Articulation;
                 
                         // Blend-out ends at the record-area end and extends backward by the blend
                         // length.
-                        blendOut.y = (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
+                        blendOut.y = (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / AnimationManager.Instance.selectedAnimationClip.FPS;
                         if (blendTimes.GetValueOrDefault().y > 2)
                         {
                             blendOut.x = blendOut.y - (float)blendTimes.GetValueOrDefault().y / AnimationManager.Instance.selectedAnimationClip.FPS;
@@ -136,7 +136,7 @@ using JalveVio.Bottango.Articulation;
                 Vector2Int? blendTimes = controlScheme.GetBlendTime();
                 if (blendTimes != null)
                 {
-                    blendIn.x = (float)playtimeInSeconds.GetValueOrDefault();
+                    blendIn.x = playtimeInSeconds.GetValueOrDefault();
                     if (blendTimes.GetValueOrDefault().x > 2)
                     {
                         blendIn.y = blendIn.x + (float)blendTimes.GetValueOrDefault().x / AnimationManager.Instance.selectedAnimationClip.FPS;
@@ -264,7 +264,7 @@ using JalveVio.Bottango.Articulation;
             {
                 List<IMovementCurve> filteredCurves = new List<IMovementCurve>();
                 List<IAnimatable> recordingAnimatables = GetRecordingAnimatables(true, true);
-                float endTime = (float)startFrame / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
+                float endTime = (float)startFrame / AnimationManager.Instance.selectedAnimationClip.FPS;
                 foreach (IMovementCurve curve in nonRecordingCurves)
                 {
                     if (recordingAnimatables.Contains(curve.GetAnimatableDriver().GetAnimatable()))
@@ -326,7 +326,7 @@ using JalveVio.Bottango.Articulation;
             {
                 if(recordingAnimatables.Contains(curve.GetAnimatableDriver().GetAnimatable()))
                 {
-                    float endTime = (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / (float)AnimationManager.Instance.selectedAnimationClip.FPS;
+                    float endTime = (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / AnimationManager.Instance.selectedAnimationClip.FPS;
                     float curveStart = curve.GetStartTimeInSeconds();
                     float curveEnd = curve.GetStartTimeInSeconds() + curve.GetDurrationInSeconds();
                     if (curveStart < endTime && curveEnd > endTime)
@@ -374,8 +374,8 @@ using JalveVio.Bottango.Articulation;
             }
             bool recording = false;
             // The bounds are inclusive and converted from frames to seconds.
-            if((playtimeInSeconds >= (float)AnimationManager.Instance.animationPlayer.RecordAreaStart / (float)AnimationManager.Instance.selectedAnimationClip.FPS
-                && playtimeInSeconds <= (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / (float)AnimationManager.Instance.selectedAnimationClip.FPS))
+            if((playtimeInSeconds >= (float)AnimationManager.Instance.animationPlayer.RecordAreaStart / AnimationManager.Instance.selectedAnimationClip.FPS
+                && playtimeInSeconds <= (float)AnimationManager.Instance.animationPlayer.RecordAreaEnd / AnimationManager.Instance.selectedAnimationClip.FPS))
             {
                 recording = true;
             }

@@ -157,7 +157,7 @@ public class DigitalButtonMovementControlAxis : AbstractControlAxis
         {
             // cachedPreInputTarget must be a MovementDriverTarget while a callback is set. Input
             // fires only when the target moved.
-            if (!Mathf.Approximately(((MovementDriverTarget)cachedPreInputTarget).targetMovement, ((MovementDriverTarget)targetToUse).targetMovement))
+            if (!Mathf.Approximately(((MovementDriverTarget)cachedPreInputTarget).targetMovement, targetToUse.targetMovement))
             {
                 onInputCallback();
             }

@@ -147,7 +147,7 @@ public class GraphHandleView
     public virtual Vector2 GetHandlePosition(BotKeyframe keyframe, bool inTangent)
     {
         MovementKeyframe movementKeyframe = keyframe as MovementKeyframe;
-        float frameTime = (float)keyframe.Frame / (float)keyframe.animationTrack.parentClip.FPS;
+        float frameTime = (float)keyframe.Frame / keyframe.animationTrack.parentClip.FPS;
         // Dividing by yScale is the same as multiplying by the y range. For example, with a range
         // of 20 to 220, Movement 0.5 plus tangent Y 0.1 maps to 0.6 * 200 + 20 = 140.
         float yScale = 1f / (graphView.yMinMaxPosition.y - graphView.yMinMaxPosition.x);

@@ -57,7 +57,7 @@ public class GraphTrackLinesView
         int keyframesPerRenderer = Mathf.FloorToInt((float)MAX_VTRX_PER_RENDERER / vertexCountPerKeyframe);
         // No keyframes means no renderers are required, and all existing renderers are destroyed
         // below.
-        int requiredRenderers = Mathf.CeilToInt((float)numKeyframes / (float)keyframesPerRenderer);
+        int requiredRenderers = Mathf.CeilToInt((float)numKeyframes / keyframesPerRenderer);
 
         if (instantiatedRenderers.Count < requiredRenderers)
         {
@@ -107,7 +107,7 @@ public class GraphTrackLinesView
         {
             // The maximum speed is the time for a full-range move, converted to pixels. The
             // allowed slope is then the full y range over that pixel width.
-            float pixelsPerSecond = timeStampView.GetRectTransformPositionFromPlaytime((float)trackMaximumSpeed.GetValueOrDefault(), true);
+            float pixelsPerSecond = timeStampView.GetRectTransformPositionFromPlaytime(trackMaximumSpeed.GetValueOrDefault(), true);
             if (pixelsPerSecond > 0f)
             {
                 maxValidSlope = yRange / pixelsPerSecond;
@@ -150,16 +150,16 @@ public class GraphTrackLinesView
                 if (j == 0)
                 {
                     // The y value maps Movement linearly from 0 to 1 onto yMinMax.
-                    points[(0)] = new Vector2(timeStampView.GetRectTransformPositionFromFrame(keyframes[j].Frame) + 55f, yMinMax.x + (keyframes[j] as MovementKeyframe).Movement * yRange);
+                    points[0] = new Vector2(timeStampView.GetRectTransformPositionFromFrame(keyframes[j].Frame) + 55f, yMinMax.x + (keyframes[j] as MovementKeyframe).Movement * yRange);
                 }
 
                 // The out-tangent of this keyframe and the in-tangent of the next are its two
                 // Bezier control points.
                 points[(j * 3) + 1] = new Vector2(
-                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j].Frame / (float)animationTrack.parentClip.FPS + (keyframes[j] as MovementKeyframe).OutTangent.X, true) + 55f,
+                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j].Frame / animationTrack.parentClip.FPS + (keyframes[j] as MovementKeyframe).OutTangent.X, true) + 55f,
                     yMinMax.x + (((keyframes[j] as MovementKeyframe).Movement) + (keyframes[j] as MovementKeyframe).OutTangent.Y) * yRange);
                 points[(j * 3) + 2] = new Vector2(
-                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j + 1].Frame / (float)animationTrack.parentClip.FPS + (keyframes[j + 1] as MovementKeyframe).InTangent.X, true) + 55f,
+                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j + 1].Frame / animationTrack.parentClip.FPS + (keyframes[j + 1] as MovementKeyframe).InTangent.X, true) + 55f,
                     yMinMax.x + (((keyframes[j + 1] as MovementKeyframe).Movement) + (keyframes[j + 1] as MovementKeyframe).InTangent.Y) * yRange);
                 points[(j * 3) + 3] = new Vector2(
                     timeStampView.GetRectTransformPositionFromFrame(keyframes[j + 1].Frame) + 55f,
