@@ -247,7 +247,7 @@ public abstract class AbstractControlMap : ILiveControlMap
 
     public void Rebind(Action onComplete, int bindingIndex = 0)
     { 
-        Action<InputAction> onComplete2 = (action) =>
+        Action<InputAction> onRebindComplete = (action) =>
         {
             string newBinding = action.bindings[0].effectivePath;
             // The slot is found by action identity, so each slot needs its own InputAction
@@ -276,7 +276,7 @@ public abstract class AbstractControlMap : ILiveControlMap
             inputActions[bindingIndex] = new InputAction("Generic Action", InputActionType.Value, null, null, null, "Axis");
         }
 
-        LiveInputUtilities.RunRebindingOperation(inputActions[bindingIndex], GetValidControlTypesForRebind(bindingIndex), onComplete2);
+        LiveInputUtilities.RunRebindingOperation(inputActions[bindingIndex], GetValidControlTypesForRebind(bindingIndex), onRebindComplete);
     }
 
     public void CancelRebind()

@@ -39,9 +39,9 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
             length = 0;
         }
 
-        float startPosiiton = timeStampView.GetRectTransformPositionFromFrame(keyframe.Frame);
-        float endPostion = ((float)keyframe.Frame / keyframe.animationTrack.parentClip.FPS) + length;
-        float endScreenPosition = timeStampView.GetRectTransformPositionFromPlaytime(endPostion, true);
+        float startScreenPosition = timeStampView.GetRectTransformPositionFromFrame(keyframe.Frame);
+        float endPlaytime = ((float)keyframe.Frame / keyframe.animationTrack.parentClip.FPS) + length;
+        float endScreenPosition = timeStampView.GetRectTransformPositionFromPlaytime(endPlaytime, true);
 
         BotKeyframe nextKeyframe = keyframe.animationTrack.GetKeyframeAfterKeyframe(keyframe);
 
@@ -66,7 +66,7 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
             }
         }
 
-        float sizeX = endScreenPosition - startPosiiton;
+        float sizeX = endScreenPosition - startScreenPosition;
         (transform as RectTransform).sizeDelta = new Vector2(sizeX, (transform as RectTransform).sizeDelta.y);
 
 
@@ -99,18 +99,18 @@ public class AnimationKeyframeViewAudio : AnimationKeyframeView
         float newSizeY = startSizeY;
         // For example, expanding from 20 to 60 moves the centre down by 20, which keeps the top
         // edge fixed.
-        float newEvaluatePositionY = targetAnchoredPosition.y;
+        float newPositionY = targetAnchoredPosition.y;
         if (isExpanded)
         {
             newSizeY = expandedSizeY;
 
             //we want our position to be the top edge of the "collapsed" sprite, and grow downwards, so need an offset here
-            newEvaluatePositionY = targetAnchoredPosition.y - ((expandedSizeY - startSizeY) / 2);
+            newPositionY = targetAnchoredPosition.y - ((expandedSizeY - startSizeY) / 2);
         }
 
         (transform as RectTransform).sizeDelta = new Vector2((transform as RectTransform).sizeDelta.x, newSizeY);
         Vector2 startPosition = (transform as RectTransform).anchoredPosition;
-        startPosition.y = newEvaluatePositionY;
+        startPosition.y = newPositionY;
         (transform as RectTransform).anchoredPosition = startPosition;
 
         this.isExpanded = isExpanded;

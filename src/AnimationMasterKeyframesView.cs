@@ -143,13 +143,13 @@ public class AnimationMasterKeyframesView : MonoBehaviour, IEventResponder
             HandleTrackKeyframesChanged(trackEvent.animationTrack);
             UpdateSelectionStates();
         }
-        else if (baseEvent is UIEvent_UndoStackChanged unDoEvent)
+        else if (baseEvent is UIEvent_UndoStackChanged undoStackChanged)
         {
             // Only undo and redo are handled here. A freshly issued command already raises the
             // keyframe add, change or remove events above, so it is not handled twice.
-            if (StudioUndo.CommandStateIsOrContainsType<KeyframeEditedCommandState>(unDoEvent.commandState) && unDoEvent.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
+            if (StudioUndo.CommandStateIsOrContainsType<KeyframeEditedCommandState>(undoStackChanged.commandState) && undoStackChanged.stackChangeType != UIEvent_UndoStackChanged.StackChangeType.CommandIssued)
             {
-                List<KeyframeEditedCommandState> keyframeEditStates = StudioUndo.GetCommandStates<KeyframeEditedCommandState>(unDoEvent.commandState);
+                List<KeyframeEditedCommandState> keyframeEditStates = StudioUndo.GetCommandStates<KeyframeEditedCommandState>(undoStackChanged.commandState);
                 List<BotAnimationTrack> tracksInvolved = new List<BotAnimationTrack>();
                 foreach (KeyframeEditedCommandState editedState in keyframeEditStates)
                 {

@@ -392,18 +392,18 @@ using JalveVio.Bottango.Articulation;
             {
                 // Sampling is skipped when soloed, outside the record area, or in rehearsal, yet
                 // the targets are still jogged for live preview.
-                bool samplesTaken = true;
+                bool takeSamples = true;
                 if(soloedMap != null)
                 {
-                    samplesTaken = false;
+                    takeSamples = false;
                 }
                 if(!recording)
                 {
-                    samplesTaken = false;
+                    takeSamples = false;
                 }
                 if (controlScheme.captureBehavior == ControlScheme.CaptureBehavior.Rehersal)
                 {
-                    samplesTaken = false;
+                    takeSamples = false;
                 }
 
                 if (controlScheme.blendInOut)
@@ -416,32 +416,32 @@ using JalveVio.Bottango.Articulation;
                         foreach (IAnimatableDriverTarget recordingTarget in targets)
                         {
                             IAnimatableDriverTarget existingTarget = null;
-                            foreach (IAnimatableDriverTarget e in existingTargets)
+                            foreach (IAnimatableDriverTarget candidate in existingTargets)
                             {
-                                if(e.GetAnimatableDriver().GetAnimatable() == recordingTarget.GetAnimatableDriver().GetAnimatable())
+                                if(candidate.GetAnimatableDriver().GetAnimatable() == recordingTarget.GetAnimatableDriver().GetAnimatable())
                                 {
-                                    existingTarget = e;
+                                    existingTarget = candidate;
                                     break;
                                 }
                             }
                             if(existingTarget!=null)
                             {
-                                float percentRecording = 0f;
+                                float percentExisting = 0f;
                                 if (playtimeInSeconds >= blendIn.x && playtimeInSeconds <= blendIn.y)
                                 {
                                     // The percentage is that of existing motion, falling from 1 at
                                     // blendIn.x to 0 at blendIn.y and rising toward blendOut.y. So
                                     // the recorded weight 1 - p fades in and then out.
-                                    percentRecording = Mathf.InverseLerp(blendIn.y, blendIn.x, playtimeInSeconds);
+                                    percentExisting = Mathf.InverseLerp(blendIn.y, blendIn.x, playtimeInSeconds);
                                 }
                                 else
                                 {
-                                    percentRecording = Mathf.InverseLerp(blendOut.x, blendOut.y, playtimeInSeconds);
+                                    percentExisting = Mathf.InverseLerp(blendOut.x, blendOut.y, playtimeInSeconds);
                                 }
 
                                 Dictionary<IAnimatableDriverTarget, float> targetsByWeight = new Dictionary<IAnimatableDriverTarget, float>();
-                                targetsByWeight.Add(recordingTarget, 1f - percentRecording);
-                                targetsByWeight.Add(existingTarget, percentRecording);
+                                targetsByWeight.Add(recordingTarget, 1f - percentExisting);
+                                targetsByWeight.Add(existingTarget, percentExisting);
                                 blendedTargets.Add(DriverTargetBlender.Blend(targetsByWeight));
                             }
                             else
@@ -455,7 +455,7 @@ using JalveVio.Bottango.Articulation;
                     }
                 }
 
-                if (samplesTaken)
+                if (takeSamples)
                 {
                     foreach (IAnimatableDriverTarget target in targets)
                     {

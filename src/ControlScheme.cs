@@ -88,34 +88,34 @@ public class ControlScheme
         int availableTime = recordAreaEnd - recordAreaStart;
         if (availableTime <= 4) return null;
 
-        Vector2Int instanceTime = new Vector2Int(blendInTime, blendOutTime);
-        if (instanceTime.x < 2) instanceTime.x = 2;
-        if (instanceTime.y < 2) instanceTime.y = 2;
+        Vector2Int blendTimes = new Vector2Int(blendInTime, blendOutTime);
+        if (blendTimes.x < 2) blendTimes.x = 2;
+        if (blendTimes.y < 2) blendTimes.y = 2;
 
         //get the final input frame + 2, and the first output frame
-        if (recordAreaStart + instanceTime.x > recordAreaEnd - instanceTime.y - 2) {
-            int remainingTime = (recordAreaStart + instanceTime.x) - (recordAreaEnd - instanceTime.y - 2);
-            if (instanceTime.y > 2) {
-                if (instanceTime.y - remainingTime < 2) {
-                    remainingTime -= (instanceTime.y - 2);
-                    instanceTime.y = 2;
+        if (recordAreaStart + blendTimes.x > recordAreaEnd - blendTimes.y - 2) {
+            int overlap = (recordAreaStart + blendTimes.x) - (recordAreaEnd - blendTimes.y - 2);
+            if (blendTimes.y > 2) {
+                if (blendTimes.y - overlap < 2) {
+                    overlap -= (blendTimes.y - 2);
+                    blendTimes.y = 2;
                 } else {
-                    instanceTime.y = instanceTime.y - remainingTime;
-                    remainingTime = 0;
+                    blendTimes.y = blendTimes.y - overlap;
+                    overlap = 0;
                 }
             }
-            if (remainingTime > 0) {
-                if (instanceTime.x - remainingTime < 2) {
+            if (overlap > 0) {
+                if (blendTimes.x - overlap < 2) {
                     return null;
                 } else {
-                    instanceTime.x = instanceTime.x - remainingTime;
+                    blendTimes.x = blendTimes.x - overlap;
                 }
             } else {
-                return instanceTime;
+                return blendTimes;
             }
         }
 
-        return instanceTime;
+        return blendTimes;
     }
 
     /// <summary>
@@ -260,10 +260,10 @@ public class ControlScheme
     {
         List<ILiveControlMap> obscuredMaps = new List<ILiveControlMap>();
 
-        List<ILiveControlMap> controlMaps = GetControlMaps(true);
+        List<ILiveControlMap> allControlMaps = GetControlMaps(true);
         List<IAnimatable> allAnimatables = PartDepot.Instance.GetAllAnimatables();
 
-        foreach (ILiveControlMap controlMap in controlMaps)
+        foreach (ILiveControlMap controlMap in allControlMaps)
         {
             if (ObscuredAnimatableUtility.GetAnimatableThatObscuresAnimatable(controlMap.animatable, allAnimatables) != null)
             {
@@ -280,8 +280,8 @@ public class ControlScheme
             animatableToControlMapDict.Add(controlMap.animatable, controlMap);
         }
 
-        var x = ObscuredAnimatableUtility.GetPreservedAnimatablesAndSiblingObscured(controlMapAnimatables);
-        foreach (IAnimatable animatable in x.Item2)
+        var preservedAndSiblingObscured = ObscuredAnimatableUtility.GetPreservedAnimatablesAndSiblingObscured(controlMapAnimatables);
+        foreach (IAnimatable animatable in preservedAndSiblingObscured.Item2)
         {
             if (!obscuredMaps.Contains(animatableToControlMapDict[animatable]))
             {

@@ -155,16 +155,16 @@ public class GraphHandleView
         if (inTangent)
         {
             float xPos = timeStampView.GetRectTransformPositionFromPlaytime(frameTime + movementKeyframe.InTangent.X, true);
-            float yDegrees = (movementKeyframe.Movement + movementKeyframe.InTangent.Y) / yScale + graphView.yMinMaxPosition.x;
+            float yPos = (movementKeyframe.Movement + movementKeyframe.InTangent.Y) / yScale + graphView.yMinMaxPosition.x;
             // The 55 offset matches the one GraphTrackLinesView adds, so the handles line up with
             // the drawn curve.
-            return new Vector2(xPos + 55f, yDegrees);
+            return new Vector2(xPos + 55f, yPos);
         }
         else
         {
             float xPos = timeStampView.GetRectTransformPositionFromPlaytime(frameTime + movementKeyframe.OutTangent.X, true);
-            float yDegrees = (movementKeyframe.Movement + movementKeyframe.OutTangent.Y) / yScale + graphView.yMinMaxPosition.x;
-            return new Vector2(xPos + 55f, yDegrees);
+            float yPos = (movementKeyframe.Movement + movementKeyframe.OutTangent.Y) / yScale + graphView.yMinMaxPosition.x;
+            return new Vector2(xPos + 55f, yPos);
         }
     }
 }

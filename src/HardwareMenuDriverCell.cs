@@ -84,20 +84,20 @@ public class HardwareMenuDriverCell : MonoBehaviour, IEventResponder
                 SetSelected(false);
             }
         }
-        else if (baseEvent is UIEvent_UndoStackChanged UIEvent_UndoStackChanged)
+        else if (baseEvent is UIEvent_UndoStackChanged undoStackChanged)
         {
             // Only rename states for this cell's controller apply. Apply shows newName and Revert
             // shows oldName.
-            if (UIEvent_UndoStackChanged.commandState is SerialControllerNameChangedCommandState &&
-                (UIEvent_UndoStackChanged.commandState as SerialControllerNameChangedCommandState).controller == serialController)
+            if (undoStackChanged.commandState is SerialControllerNameChangedCommandState &&
+                (undoStackChanged.commandState as SerialControllerNameChangedCommandState).controller == serialController)
             {
-                if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
+                if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
                 {
-                    controllerName.text = (UIEvent_UndoStackChanged.commandState as SerialControllerNameChangedCommandState).newName;
+                    controllerName.text = (undoStackChanged.commandState as SerialControllerNameChangedCommandState).newName;
                 }
-                else if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
+                else if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
                 {
-                    controllerName.text = (UIEvent_UndoStackChanged.commandState as SerialControllerNameChangedCommandState).oldName;
+                    controllerName.text = (undoStackChanged.commandState as SerialControllerNameChangedCommandState).oldName;
                 }
             }
         }   

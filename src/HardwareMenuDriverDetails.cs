@@ -339,22 +339,22 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             this.shouldRefresh = true;
             refreshAnimation.Play();
         }
-        else if (baseEvent is UIEvent_UndoStackChanged UIEvent_UndoStackChanged)
+        else if (baseEvent is UIEvent_UndoStackChanged undoStackChanged)
         {
             // On every change, undo (Revert) and redo (Apply) included, the widgets are reloaded from
             // metadata, because the undo system changed the values behind the UI.
-            if (UIEvent_UndoStackChanged.commandState is ControllerLiveOnLaunchChangedCommandState)
+            if (undoStackChanged.commandState is ControllerLiveOnLaunchChangedCommandState)
             {
                 driverLiveOnLaunchToggle.SetState(selectedMetaData.LiveOnLaunch, true);
             }
 
-            if (UIEvent_UndoStackChanged.commandState is ControllerSearchQueryChangedCommandState)
+            if (undoStackChanged.commandState is ControllerSearchQueryChangedCommandState)
             {
                 searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + 
                     selectedMetaData.SearchQuery + "' in its name.";
             }
 
-            if (UIEvent_UndoStackChanged.commandState is ControllerSearchTypeChangedCommandState)
+            if (undoStackChanged.commandState is ControllerSearchTypeChangedCommandState)
             {
                 manualConnectParent.SetActive(selectedMetaData.UseExactPath);
                 searchConnectParent.SetActive(!selectedMetaData.UseExactPath);
@@ -363,28 +363,28 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
 
             // Undoing a creation falls back to the default driver; redoing a deletion does the
             // same.
-            if (UIEvent_UndoStackChanged.commandState is ControllerCreatedCommandState)
+            if (undoStackChanged.commandState is ControllerCreatedCommandState)
             {
-                if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
+                if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
                 {
-                    EventsManager.Instance.SendEvent(new UIEvent_ControllerSelected((UIEvent_UndoStackChanged.commandState as ControllerCreatedCommandState).controller));
+                    EventsManager.Instance.SendEvent(new UIEvent_ControllerSelected((undoStackChanged.commandState as ControllerCreatedCommandState).controller));
                 }
-                else if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
+                else if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
                 {
                     EventsManager.Instance.SendEvent(new UIEvent_ControllerSelected(SerialCommsManager.Instance.GetDefaultController()));
                 }
             }
-            else if (UIEvent_UndoStackChanged.commandState is ControllerDeletedCommandState)
+            else if (undoStackChanged.commandState is ControllerDeletedCommandState)
             {
-                if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
+                if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Apply)
                 {
                     EventsManager.Instance.SendEvent(new UIEvent_ControllerSelected(
                         SerialCommsManager.Instance.GetDefaultController()));
                 }
-                else if (UIEvent_UndoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
+                else if (undoStackChanged.stackChangeType == UIEvent_UndoStackChanged.StackChangeType.Revert)
                 {
                     EventsManager.Instance.SendEvent(new UIEvent_ControllerSelected(
-                        (UIEvent_UndoStackChanged.commandState as ControllerDeletedCommandState).controller));
+                        (undoStackChanged.commandState as ControllerDeletedCommandState).controller));
                 }
             }
         }

@@ -185,18 +185,18 @@ namespace JalveVio.Bottango.UI
         {
             // Set before waking views so the positioning pass runs in the active state.
             active = true;
-            foreach (AnimationKeyframeView keyframe in keyframeViews.Values)
+            foreach (AnimationKeyframeView keyframeView in keyframeViews.Values)
             {
-                keyframe.Awaken();
+                keyframeView.Awaken();
             }
             UpdateEverything();
         }
 
         public virtual void HandleSetInactive()
         {
-            foreach (AnimationKeyframeView keyframe in keyframeViews.Values)
+            foreach (AnimationKeyframeView keyframeView in keyframeViews.Values)
             {
-                keyframe.Sleep();
+                keyframeView.Sleep();
             }
             // Cleared only after every view has been put to sleep.
             active = false;
@@ -204,9 +204,9 @@ namespace JalveVio.Bottango.UI
 
         public virtual void HandleDestroy()
         {
-            foreach (AnimationKeyframeView keyframe in keyframeViews.Values)
+            foreach (AnimationKeyframeView keyframeView in keyframeViews.Values)
             {
-                keyframe.Destroy();
+                keyframeView.Destroy();
             }
 
             // Drops a scroll update that may still be waiting for the matchers.
