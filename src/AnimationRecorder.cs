@@ -229,8 +229,7 @@ using JalveVio.Bottango.Articulation;
 
         public List<IAnimatable> GetAllAnimatablesThatShowInputBeforePlaying()
         {
-            List<IAnimatable> animatables = new List<IAnimatable>();
-            animatables = GetRecordingAnimatables();
+            List<IAnimatable> animatables = GetRecordingAnimatables();
             // In live-input mode every recording animatable follows input before play starts. With
             // blending, only animatables without a track do, since the others have existing motion
             // to blend from.

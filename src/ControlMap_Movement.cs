@@ -18,13 +18,11 @@ public class ControlMap_Movement : AbstractControlMap
         supportedTypes.Add(LiveInputUtilities.ControlValueType.Analog);
         supportedTypes.Add(LiveInputUtilities.ControlValueType.Digital);
 
-        List<LiveInputUtilities.ControlValueType> firstInputTypes = supportedTypes;
-
         if (bindingIndex > 0)
         {
             return controlAxis.GetValidControlTypesForRebind();
         }
-        return firstInputTypes;
+        return supportedTypes;
     }
 
     protected override AbstractControlMap MakeNewInstance()

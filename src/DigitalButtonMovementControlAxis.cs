@@ -142,8 +142,7 @@ public class DigitalButtonMovementControlAxis : AbstractControlAxis
                     movementAmount = 1f;
                 }
 
-                float moveAmount = movementAmount * maxMovementPerSecond * step * (config.speed / 100f);
-                lastIncrementalMovement += moveAmount;
+                lastIncrementalMovement += movementAmount * maxMovementPerSecond * step * (config.speed / 100f);
                 lastIncrementalMovement = Mathf.Clamp(lastIncrementalMovement, 0, 1);
                 break;
         }

@@ -25,14 +25,13 @@ public class OnOffEventCaster : EventCaster
 
     public override ISerialHardwareConfiguration GenerateSerialHardwareConfiguration(IAnimatableDriverTarget overrideStartingTarget = null)
     {
-        OnOffEventCasterHardwareConfiguration config = new OnOffEventCasterHardwareConfiguration(
+        return new OnOffEventCasterHardwareConfiguration(
             userSetIdentifier, () => {
                 // The starting state is read lazily through a delegate, so it reflects the
                 // driver's target at the time the config is evaluated, unless an override target
                 // was supplied.
                 return overrideStartingTarget == null ? ((OnOffDriverTarget)animatableDriver.GetCurrentTarget()).on : ((OnOffDriverTarget)overrideStartingTarget).on;
             });
-        return config;
     }
 
     public override void AttachView(GameObject instantiatedView, PartSpawnArguments arguments)

@@ -25,9 +25,7 @@ public class TriggerEventCaster : EventCaster
     {
         // A trigger has no persistent state, so unlike the on/off caster no starting value is
         // passed and any override target is ignored.
-        TriggerEventCasterHardwareConfiguration config = new TriggerEventCasterHardwareConfiguration(
-            userSetIdentifier);
-        return config;
+        return new TriggerEventCasterHardwareConfiguration(userSetIdentifier);
     }
 
     public override void AttachView(GameObject instantiatedView, PartSpawnArguments arguments)
