@@ -15,7 +15,7 @@ public class AnimationKeyframesView_Graph : AnimationKeyframesView, IPointerClic
     /// <summary>
     /// The x offset GraphTrackLinesView and GraphHandleView add to timeline positions.
     /// </summary>
-    private const float X_OFFSET = 55f;
+    public const float X_OFFSET = 55f;
 
     [SerializeField] private UILineRenderer lineTemplate;
     [SerializeField] private UILineRenderer handleLineTemplate;

@@ -156,15 +156,15 @@ public class GraphHandleView
         {
             float xPos = timeStampView.GetRectTransformPositionFromPlaytime(frameTime + movementKeyframe.InTangent.X, true);
             float yPos = (movementKeyframe.Movement + movementKeyframe.InTangent.Y) / yScale + graphView.yMinMaxPosition.x;
-            // The 55 offset matches the one GraphTrackLinesView adds, so the handles line up with
-            // the drawn curve.
-            return new Vector2(xPos + 55f, yPos);
+            // The offset matches the one GraphTrackLinesView adds, so the handles line up with the
+            // drawn curve.
+            return new Vector2(xPos + AnimationKeyframesView_Graph.X_OFFSET, yPos);
         }
         else
         {
             float xPos = timeStampView.GetRectTransformPositionFromPlaytime(frameTime + movementKeyframe.OutTangent.X, true);
             float yPos = (movementKeyframe.Movement + movementKeyframe.OutTangent.Y) / yScale + graphView.yMinMaxPosition.x;
-            return new Vector2(xPos + 55f, yPos);
+            return new Vector2(xPos + AnimationKeyframesView_Graph.X_OFFSET, yPos);
         }
     }
 }

@@ -150,19 +150,19 @@ public class GraphTrackLinesView
                 if (j == 0)
                 {
                     // The y value maps Movement linearly from 0 to 1 onto yMinMax.
-                    points[0] = new Vector2(timeStampView.GetRectTransformPositionFromFrame(keyframes[j].Frame) + 55f, yMinMax.x + (keyframes[j] as MovementKeyframe).Movement * yRange);
+                    points[0] = new Vector2(timeStampView.GetRectTransformPositionFromFrame(keyframes[j].Frame) + AnimationKeyframesView_Graph.X_OFFSET, yMinMax.x + (keyframes[j] as MovementKeyframe).Movement * yRange);
                 }
 
                 // The out-tangent of this keyframe and the in-tangent of the next are its two
                 // Bezier control points.
                 points[(j * 3) + 1] = new Vector2(
-                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j].Frame / animationTrack.parentClip.FPS + (keyframes[j] as MovementKeyframe).OutTangent.X, true) + 55f,
+                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j].Frame / animationTrack.parentClip.FPS + (keyframes[j] as MovementKeyframe).OutTangent.X, true) + AnimationKeyframesView_Graph.X_OFFSET,
                     yMinMax.x + (((keyframes[j] as MovementKeyframe).Movement) + (keyframes[j] as MovementKeyframe).OutTangent.Y) * yRange);
                 points[(j * 3) + 2] = new Vector2(
-                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j + 1].Frame / animationTrack.parentClip.FPS + (keyframes[j + 1] as MovementKeyframe).InTangent.X, true) + 55f,
+                    timeStampView.GetRectTransformPositionFromPlaytime((float)keyframes[j + 1].Frame / animationTrack.parentClip.FPS + (keyframes[j + 1] as MovementKeyframe).InTangent.X, true) + AnimationKeyframesView_Graph.X_OFFSET,
                     yMinMax.x + (((keyframes[j + 1] as MovementKeyframe).Movement) + (keyframes[j + 1] as MovementKeyframe).InTangent.Y) * yRange);
                 points[(j * 3) + 3] = new Vector2(
-                    timeStampView.GetRectTransformPositionFromFrame(keyframes[j + 1].Frame) + 55f,
+                    timeStampView.GetRectTransformPositionFromFrame(keyframes[j + 1].Frame) + AnimationKeyframesView_Graph.X_OFFSET,
                     yMinMax.x + (((keyframes[j + 1] as MovementKeyframe).Movement)) * yRange);
             }
             instantiatedRenderers[i].Points = points;

@@ -137,7 +137,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             SerialCommsManager.Instance.StopController(selectedController);
         };
 
-        versionText.text = "0.5.0b";
+        versionText.text = SerialController.RequiredDriverVersion;
 
         // Connection dropdown: 0 means search by query and 1 means exact path, matching
         // UseExactPath.
@@ -204,7 +204,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             () => { return null; },
             (cs, x) => { }
             );
-        versionTextNetwork.text = "0.5.0b";
+        versionTextNetwork.text = SerialController.RequiredDriverVersion;
     }
 
     private void Awake()

@@ -19,7 +19,7 @@ namespace BotTangoSerial
     /// </summary>
     public class SerialController
     {
-        private const string RequiredDriverVersion = "0.5.0b";
+        public const string RequiredDriverVersion = "0.5.0b";
         const float HandshakeTimeout = 3f;
 
         internal readonly List<SerialEffector> effectors = new List<SerialEffector>();
