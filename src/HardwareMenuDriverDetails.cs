@@ -157,7 +157,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
                 if (selectedMetaData.SearchQuery != x)
                 {
                     selectedMetaData.SearchQuery = x;
-                    searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + x + "' in its name.";
+                    UpdateSearchDescriptionText();
                 }
             },
             () => { return new ControllerSearchQueryChangedCommandState(selectedController); },
@@ -169,7 +169,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
             SerialCommsManager.Instance.StopController(selectedController);
         };
 
-        searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + selectedMetaData.SearchQuery + "' in its name.";
+        UpdateSearchDescriptionText();
         lastPortText.text = selectedMetaData.LastSuccessfulPort;
     }
 
@@ -350,8 +350,7 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
 
             if (undoStackChanged.commandState is ControllerSearchQueryChangedCommandState)
             {
-                searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + 
-                    selectedMetaData.SearchQuery + "' in its name.";
+                UpdateSearchDescriptionText();
             }
 
             if (undoStackChanged.commandState is ControllerSearchTypeChangedCommandState)
@@ -388,6 +387,11 @@ public class HardwareMenuDriverDetails : MonoBehaviour, IEventResponder, IAnimat
                 }
             }
         }
+    }
+
+    void UpdateSearchDescriptionText()
+    {
+        searchDescriptionText.text = "While live but disconnected, this driver will search for a port to connect to that <u><b><i>contains</b></i></U> the text '" + selectedMetaData.SearchQuery + "' in its name.";
     }
 
     void UpdateStatusText()
