@@ -46,7 +46,7 @@ namespace JalveVio.Bottango.Articulation
         /// </summary>
         public void Play()
         {
-            playtimeInSeconds = (float)animationManager.SelectedFrame / (float)animationManager.selectedAnimationClip.FPS;
+            playtimeInSeconds = (float)animationManager.SelectedFrame / animationManager.selectedAnimationClip.FPS;
             lastExpressedFrame = animationManager.SelectedFrame - 1;
             take = null;
             if (recordingControlScheme != null && animationManager.SelectedFrame < RecordAreaEnd)
@@ -114,7 +114,7 @@ namespace JalveVio.Bottango.Articulation
             {
                 take.UpdateWhileAnimating(playtimeInSeconds);
             }
-            float endTimeInSeconds = (float)clip.durationInFrames / (float)clip.FPS;
+            float endTimeInSeconds = (float)clip.durationInFrames / clip.FPS;
             if (playtimeInSeconds >= endTimeInSeconds)
             {
                 Stop();

@@ -117,7 +117,7 @@ namespace JalveVio.Bottango.Articulation
 
         protected float GetKeyframeTime(BotKeyframe keyframe)
         {
-            return (float)keyframe.Frame / (float)parentClip.FPS;
+            return (float)keyframe.Frame / parentClip.FPS;
         }
     }
 }

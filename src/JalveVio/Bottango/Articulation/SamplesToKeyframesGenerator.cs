@@ -197,7 +197,7 @@ namespace JalveVio.Bottango.Articulation
 
         private float GetTime(int i)
         {
-            return (float)frames[i] / (float)track.parentClip.FPS;
+            return (float)frames[i] / track.parentClip.FPS;
         }
     }
 }
